@@ -1,0 +1,51 @@
+using System.Runtime.InteropServices;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using Gurock.SmartInspect;
+
+namespace myPortalSmartAddin.Wrapper
+{
+    [ComVisible(true)]
+    internal class JournalItemWrapper : InspectorWrapper
+    {
+        public JournalItemWrapper(Outlook.Inspector inspector)
+            : base(inspector)
+        {
+        }
+
+        #region Private Properties
+
+        private Outlook.JournalItem Item { get; set; }
+
+        #endregion
+
+        #region Private Methods
+
+        private void Item_Write(ref bool cancel)
+        {
+            // Enter and leave are logged as a pair; the finally writes the leave entry even if the
+            // body throws, so the log nesting stays balanced.
+            SiAuto.Main.EnterMethod(Level.Default, this, "JournalItemWrapper Item_Write");
+            try
+            {
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Default, this, "JournalItemWrapper Item_Write");
+            }
+        }
+
+        private void Item_Open(ref bool cancel)
+        {
+            // Same pairing for the open step; setting cancel to true would stop the item opening.
+            SiAuto.Main.EnterMethod(Level.Default, this, "JournalItemWrapper Item_Open");
+            try
+            {
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Default, this, "JournalItemWrapper Item_Open");
+            }
+        }
+        #endregion
+    }
+}
