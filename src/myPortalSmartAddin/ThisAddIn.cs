@@ -653,7 +653,7 @@ namespace myPortalSmartAddin
             }
         }
 
-        internal void StartCheckingContacts(bool isScheduled)
+        internal void StartCheckingContacts(bool isScheduled = false)
         {
             SiAuto.Main.EnterMethod(Level.Debug, this, "StartCheckingContacts");
             try

@@ -130,7 +130,8 @@ namespace myPortalSmartAddin.Com
             PhBookCapability,
             ChangePw,
             KickSessions,
-            SavePicture
+            SavePicture,
+            EventEnd
         }
 
         #endregion

@@ -22,14 +22,6 @@ using Gurock.SmartInspect;
 
 namespace myPortalSmartAddin.Contacts
 {
-    public enum SyncTimeSpan
-    {
-        Never,
-        Minutes,
-        Hours,
-        Days
-    };
-
     /// <summary>
     /// Reads Outlook contacts on one BackgroundWorker into a locked queue, then uploads them on a
     /// second worker; the reader's completion handler starts the upload.

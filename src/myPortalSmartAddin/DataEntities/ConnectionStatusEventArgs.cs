@@ -1,4 +1,4 @@
-using myPortalSmartAddin.Com.Message;
+using static myPortalSmartAddin.Com.Message;
 using System;
 
 namespace myPortalSmartAddin.DataEntities

@@ -10,9 +10,9 @@ namespace myPortalSmartAddin.DataEntities
         /// <summary>
         /// Carries whether the contact set now holds unsaved adds or deletes.
         /// </summary>
-        public DirtyEventArgs(bool value)
+        public DirtyEventArgs(bool dirtyState)
         {
-            IsDirty = value;
+            IsDirty = dirtyState;
         }
 
         public bool IsDirty { get; private set; }

@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Resources;
 using System.Threading;
 using System.Drawing;
-using myPortalSmartAddin.Com.Message;
+using static myPortalSmartAddin.Com.Message;
 #pragma warning disable 1591
 namespace myPortalSmartAddin.Ui
 {

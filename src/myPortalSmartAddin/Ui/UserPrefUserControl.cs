@@ -227,7 +227,7 @@ namespace myPortalSmartAddin.Ui
 
                     // Any reason other than the two handled below leaves this empty.
                     var reason = string.Empty;
-                    if (contact.Item2 == IgnoredContactReason.NoPhoneNumber)
+                    if (contact.Item2 == IgnoredContactReason.NoTelephoneNumber)
                     {
                         reason = GetResourceString("Status", "IgnoredContactReason1");
                     }
