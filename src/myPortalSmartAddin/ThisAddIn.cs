@@ -96,14 +96,14 @@ namespace myPortalSmartAddin
             {
                 SiAuto.Main.LogMessage("adding addin to the resiliency list");
 
-                var registryKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\" + outlookversion.ToString("N1") + "\\Outlook\\Resiliency\\DoNotDisableAddinList", true);
+                var registryKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\" + outlookversion.ToString("N1", CultureInfo.InvariantCulture) + "\\Outlook\\Resiliency\\DoNotDisableAddinList", true);
 
                 if (registryKey == null)
                 {
                     SiAuto.Main.LogMessage("registryKey is null");
                     try
                     {
-                        registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Office\\" + outlookversion.ToString("N1") + "\\Outlook\\Resiliency\\DoNotDisableAddinList");
+                        registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Office\\" + outlookversion.ToString("N1", CultureInfo.InvariantCulture) + "\\Outlook\\Resiliency\\DoNotDisableAddinList");
                     }
                     catch (Exception ex)
                     {

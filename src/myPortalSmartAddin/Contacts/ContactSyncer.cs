@@ -2339,14 +2339,12 @@ namespace myPortalSmartAddin.Contacts
                     _timer.Stop();
                 }//Old timer should be stopped, because the user has changed the date to sync contacts with.
                 // System.Timers.Timer rejects intervals above Int32.MaxValue ms, about 24.8 days,
-                // so longer waits are capped to 30 days; TimerElapsed then recalculates via
+                // so longer waits are capped just below that; TimerElapsed then recalculates via
                 // DoWork.
                 if (signalTime.TotalMilliseconds >= int.MaxValue)
                 {
                     Log.LogMessage("Timer timespan milliseconds bigger than Int32.MaxValue");
-                    // 30 days is 2,592,000,000 ms, itself above Int32.MaxValue, so the range check
-                    // below fails and no timer is created.
-                    signalTime = new TimeSpan(30, 0, 0, 0, 0);
+                    signalTime = TimeSpan.FromMilliseconds(int.MaxValue - 1);
                 }
                 if (signalTime.TotalMilliseconds <= int.MinValue)
                 {

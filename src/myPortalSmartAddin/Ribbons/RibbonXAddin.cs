@@ -312,10 +312,7 @@ namespace myPortalSmartAddin.Ribbons
 
                             DemoContactInstantSearchRibbon(emailAddressToSearch, childFolder, store);
 
-                            // The recursion goes into EnumerateContactFoldersInStore, not the
-                            // Ribbon variant. That means subfolders add their matches to
-                            // _outlookContactList and do not set _myContactItem.
-                            EnumerateContactFoldersInStore(childFolder, store, emailAddressToSearch);
+                            EnumerateContactFoldersInStoreRibbon(childFolder, store, emailAddressToSearch);
                         }
                         else
                         {
@@ -1848,6 +1845,7 @@ namespace myPortalSmartAddin.Ribbons
             try
             {
                 var retval = string.Empty;
+                _phoneNumberList = null;
 
                 var selection = control.Context as Selection;
 
