@@ -30,6 +30,36 @@ namespace myPortalSmartAddin
 
     public partial class ThisAddIn
     {
+        #region fields and properties
+
+        private System.Collections.Generic.Dictionary<Guid, InspectorWrapper> _wrappedInspectors;
+        private System.Collections.Generic.Dictionary<Guid, ExplorerWrapper> _wrappedExplorers;
+        // kept so that the event sinks of NewInspector and NewExplorer stay alive
+        private Inspectors _inspectors;
+        private Explorers _explorers;
+        private string _timeSpan;
+        private int _syncIndex;
+
+        // the ribbon may be asked for before Startup, so this follows the host item
+        private Application _application
+        {
+            get { return Application; }
+        }
+
+        internal DataEntities.Data Data { get; private set; }
+
+        internal Com.Session Session { get; private set; }
+
+        internal Contacts.ContactSyncer ContactSyncer { get; private set; }
+
+        internal ApplicationOptionsForm AppOptionsForm { get; set; }
+
+        internal IRibbonUI MRibbon { get; set; }
+
+        internal bool MigrateSettings { get; set; }
+
+        #endregion
+
 
         private bool IsOutlook2010()
         {
@@ -692,6 +722,88 @@ namespace myPortalSmartAddin
             finally
             {
                 SiAuto.Main.LeaveMethod(Level.Debug, this, "GetLogLevelSetting");
+            }
+        }
+
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, this, "ThisAddIn_Startup");
+            try
+            {
+                Data = DataEntities.Data.GetData();
+                _wrappedInspectors = new System.Collections.Generic.Dictionary<Guid, InspectorWrapper>();
+                _wrappedExplorers = new System.Collections.Generic.Dictionary<Guid, ExplorerWrapper>();
+
+                // the options form subscribes to both in its constructor
+                Session = new Com.Session();
+                ContactSyncer = new Contacts.ContactSyncer();
+
+                Data.OnConfigurationFound += onConfigurationFoundHandler;
+                Data.OnConfigurationMissing += onConfigurationMissingHandler;
+
+                _explorers = Application.Explorers;
+                foreach (Explorer explorer in _explorers)
+                {
+                    WrapExplorer(explorer);
+                }
+                _explorers.NewExplorer += WrapExplorer;
+
+                _inspectors = Application.Inspectors;
+                foreach (Inspector inspector in _inspectors)
+                {
+                    WrapInspector(inspector);
+                }
+                _inspectors.NewInspector += WrapInspector;
+
+                // Startup runs on the UI thread; the preferences page arms the sync schedule
+                if (AppOptionsForm == null)
+                {
+                    AppOptionsForm = new ApplicationOptionsForm();
+                }
+
+                try
+                {
+                    EnumerateOutlookAccountsDisplayList();
+                    EnumerateOutlookStoresDisplayList();
+                }
+                catch (Exception ex)
+                {
+                    // the lists are only logged; a store that can't be read must not stop the start
+                    SiAuto.Main.LogException(ex);
+                }
+
+                Data.CheckConfiguration();
+            }
+            catch (Exception ex)
+            {
+                SiAuto.Main.LogException(ex);
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "ThisAddIn_Startup");
+            }
+        }
+
+        private void ThisAddIn_Shutdown(object sender, EventArgs e)
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, this, "ThisAddIn_Shutdown");
+            try
+            {
+                if (Data.LoggedIn)
+                {
+                    Session.EventStop(Data.PreviousUserName);
+                    Session.Logout();
+                }
+
+                ContactSyncer.Dispose();
+            }
+            catch (Exception ex)
+            {
+                SiAuto.Main.LogException(ex);
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "ThisAddIn_Shutdown");
             }
         }
 

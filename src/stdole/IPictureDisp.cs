@@ -6,14 +6,12 @@ using System.Runtime.InteropServices;
 namespace stdole
 {
     /// <summary>
-    /// TypeIdentifier matches this local type to the stdole interface by Guid, so the Guid must not
-    /// change.
+    /// The Guid is the one of the stdole interface, so it must not change.
     /// </summary>
     [ComImport]
     [DefaultMember("Handle")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("7BF80981-BF32-101A-8BBB-00AA00300CAB")]
-    [TypeIdentifier]
     public interface IPictureDisp
     {
         [DispId(0x00000000)]

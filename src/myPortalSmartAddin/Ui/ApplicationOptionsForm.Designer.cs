@@ -89,6 +89,7 @@ namespace myPortalSmartAddin.Ui
             // 
             resources.ApplyResources(this.aboutToolStripButton, "aboutToolStripButton");
             this.aboutToolStripButton.Name = "aboutToolStripButton";
+            this.aboutToolStripButton.Click += new System.EventHandler(this.aboutToolStripButton_Click);
             // 
             // cancelButton
             // 

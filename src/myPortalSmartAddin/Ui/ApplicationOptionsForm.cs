@@ -743,6 +743,22 @@ namespace myPortalSmartAddin.Ui
 			}
 		}
 
+        private void aboutToolStripButton_Click(object sender, EventArgs e)
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, this, "aboutToolStripButton_Click");
+            try
+            {
+                using (var aboutWindowForm = new AboutWindowForm())
+                {
+                    aboutWindowForm.ShowDialog(this);
+                }
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "aboutToolStripButton_Click");
+            }
+        }
+
         #endregion
 
         private void ApplicationOptionsForm_VisibleChanged(object sender, EventArgs e)

@@ -19,6 +19,66 @@ namespace myPortalSmartAddin.Wrapper
         // Private Properties
         private Outlook.Explorer Explorer { get; set; }
 
+        public ExplorerWrapper(Outlook.Explorer explorer)
+        {
+            Id = Guid.NewGuid();
+            Explorer = explorer;
+            HookEvents(true);
+            Initialize();
+        }
+
+        private void HookEvents(bool attach)
+        {
+            var events = (Outlook.ExplorerEvents_10_Event)Explorer;
+            if (attach)
+            {
+                events.Activate += Activate;
+                events.Deactivate += Deactivate;
+                events.SelectionChange += SelectionChange;
+                events.FolderSwitch += FolderSwitch;
+                events.BeforeFolderSwitch += BeforeFolderSwitch;
+                events.ViewSwitch += ViewSwitch;
+                events.BeforeViewSwitch += BeforeViewSwitch;
+                events.BeforeMaximize += BeforeMaximize;
+                events.BeforeMinimize += BeforeMinimize;
+                events.BeforeMove += BeforeMove;
+                events.BeforeSize += BeforeSize;
+                events.BeforeItemCopy += BeforeItemCopy;
+                events.BeforeItemCut += BeforeItemCut;
+                events.BeforeItemPaste += BeforeItemPaste;
+                events.Close += Explorer_Close;
+            }
+            else
+            {
+                events.Activate -= Activate;
+                events.Deactivate -= Deactivate;
+                events.SelectionChange -= SelectionChange;
+                events.FolderSwitch -= FolderSwitch;
+                events.BeforeFolderSwitch -= BeforeFolderSwitch;
+                events.ViewSwitch -= ViewSwitch;
+                events.BeforeViewSwitch -= BeforeViewSwitch;
+                events.BeforeMaximize -= BeforeMaximize;
+                events.BeforeMinimize -= BeforeMinimize;
+                events.BeforeMove -= BeforeMove;
+                events.BeforeSize -= BeforeSize;
+                events.BeforeItemCopy -= BeforeItemCopy;
+                events.BeforeItemCut -= BeforeItemCut;
+                events.BeforeItemPaste -= BeforeItemPaste;
+                events.Close -= Explorer_Close;
+            }
+        }
+
+        private void Explorer_Close()
+        {
+            Close();
+            HookEvents(false);
+            Explorer = null;
+            if (Closed != null)
+            {
+                Closed(Id);
+            }
+        }
+
         // react to SelectionChanged and invalidate the control
         // https://msdn.microsoft.com/en-us/library/microsoft.office.tools.ui.control_methods.aspx
         private void RaiseInvalidateControl(string controlId)

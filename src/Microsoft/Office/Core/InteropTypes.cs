@@ -7,10 +7,9 @@ namespace Microsoft.Office.Core
 
 
     /// <summary>
-    /// Embedded interop type: only these members are declared, and each one's DispId has to match
+    /// Interop declaration: only these members are declared, and each one's DispId has to match
     /// the Office type library for late-bound calls.
     /// </summary>
-    [TypeIdentifier]
     [Guid("000C0395-0000-0000-C000-000000000046")]
     [ComImport]
     public interface IRibbonControl
@@ -18,7 +17,7 @@ namespace Microsoft.Office.Core
         [DispId(1)]
         string Id { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)][return: MarshalAs(UnmanagedType.BStr)] get; }
         [DispId(2)]
-        object Context { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)][return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        dynamic Context { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)][return: MarshalAs(UnmanagedType.IDispatch)] get; }
         [DispId(3)]
         string Tag { [MethodImpl(MethodImplOptions.InternalCall), DispId(3)][return: MarshalAs(UnmanagedType.BStr)] get; }
     }
@@ -29,7 +28,6 @@ namespace Microsoft.Office.Core
     /// </summary>
     [Guid("000C03A7-0000-0000-C000-000000000046")]
     [ComImport]
-    [TypeIdentifier]
     public interface IRibbonUI
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
@@ -44,7 +42,6 @@ namespace Microsoft.Office.Core
     /// </summary>
     [ComImport]
     [Guid("000C0396-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     public interface IRibbonExtensibility
     {
         [DispId(1)]
@@ -57,12 +54,11 @@ namespace Microsoft.Office.Core
     /// Inherits _IMsoDispObj, so the members here follow that interface's members in the vtable.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("000C03F0-0000-0000-C000-000000000046")]
     public interface IMsoContactCard : _IMsoDispObj
     {
         [DispId(1610743808)]
-        object Application { [MethodImpl(MethodImplOptions.InternalCall), DispId(1610743808)][return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        dynamic Application { [MethodImpl(MethodImplOptions.InternalCall), DispId(1610743808)][return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         [DispId(1)]
         string Address { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)][return: MarshalAs(UnmanagedType.BStr)] get; }
@@ -71,7 +67,6 @@ namespace Microsoft.Office.Core
         MsoContactCardAddressType AddressType { [MethodImpl(MethodImplOptions.InternalCall), DispId(2)] get; }
     }
 
-    [TypeIdentifier]
     [Guid("000C0353-0000-0000-C000-000000000046")]
     [ComImport]
     public interface LanguageSettings : _IMsoDispObj
@@ -85,7 +80,6 @@ namespace Microsoft.Office.Core
     /// The values have to match the Office type library because they cross the COM boundary as
     /// integers.
     /// </summary>
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.RibbonControlSize")]
     public enum RibbonControlSize
     {
         RibbonControlSizeRegular = 0,
@@ -93,7 +87,6 @@ namespace Microsoft.Office.Core
     }
 
 
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoAppLanguageID")]
 
     public enum MsoAppLanguageID
     {
@@ -104,7 +97,6 @@ namespace Microsoft.Office.Core
         msoLanguageIDUIPrevious = 5
     }
     
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoContactCardAddressType")]
     [Guid("EC67AF3B-F2DF-4A52-9B85-E06A7FF28DB7")]
 
     public enum MsoContactCardAddressType

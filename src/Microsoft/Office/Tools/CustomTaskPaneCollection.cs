@@ -9,7 +9,6 @@ namespace Microsoft.Office.Tools
     [ComImport]
     [Guid("c3a84bf1-e95b-4d23-952d-59e35673958e")]
     [DefaultMember("Item")]
-    [TypeIdentifier]
     public interface CustomTaskPaneCollection : IEnumerable<CustomTaskPane>, IEnumerable, IDisposable
     {
         /// <summary>

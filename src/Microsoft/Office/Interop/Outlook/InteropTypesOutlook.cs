@@ -12,7 +12,6 @@ namespace Microsoft.Office.Interop.Outlook
 	/// </summary>
 	[Guid("0006304A-0000-0000-C000-000000000046")]
 	[ComImport]
-	[TypeIdentifier]
 	public interface AddressEntries : IEnumerable
 	{
 		[DispId(0)]
@@ -24,7 +23,6 @@ namespace Microsoft.Office.Interop.Outlook
 	/// and not on member names.
 	/// </summary>
 	[Guid("0006304B-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[ComImport]
 	public interface AddressEntry
 	{
@@ -63,7 +61,6 @@ namespace Microsoft.Office.Interop.Outlook
 	/// declaration here with its own DispId.
 	/// </summary>
 	[Guid("00063049-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[ComImport]
 	public interface AddressList
 	{
@@ -71,15 +68,9 @@ namespace Microsoft.Office.Interop.Outlook
 		AddressEntries AddressEntries { [MethodImpl(MethodImplOptions.InternalCall)][DispId(256)][return: MarshalAs(UnmanagedType.Interface)] get; }
 	}
 
-	/// <summary>
-	/// Delegates carry TypeIdentifier with the Outlook library id and full type name, so embedded
-	/// types unify with the real interop types across assemblies.
-	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ApplicationEvents_11_QuitEventHandler")]
 	public delegate void ApplicationEvents_11_QuitEventHandler();
 
 	[Guid("00063007-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[ComImport]
 	public interface Attachment
 	{
@@ -91,79 +82,52 @@ namespace Microsoft.Office.Interop.Outlook
 		void SaveAsFile([In][MarshalAs(UnmanagedType.BStr)] string Path);
 	}
 
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_ActivateEventHandler")]
 	public delegate void ExplorerEvents_10_ActivateEventHandler();
 	/// <summary>
 	/// Handlers set Cancel to true to stop the folder switch; the ref parameter returns the value
 	/// to Outlook.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeFolderSwitchEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeFolderSwitchEventHandler([In][MarshalAs(UnmanagedType.IDispatch)] object NewFolder, [In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeItemCopyEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeItemCopyEventHandler([In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeItemCutEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeItemCutEventHandler([In][Out] ref bool Cancel);
 	/// <summary>
 	/// ClipboardContent is a VARIANT passed by reference, and Target is the destination folder of
 	/// the paste.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeItemPasteEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeItemPasteEventHandler([In][MarshalAs(UnmanagedType.Struct)] ref object ClipboardContent, [In][MarshalAs(UnmanagedType.Interface)] MAPIFolder Target, [In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeMaximizeEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeMaximizeEventHandler([In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeMinimizeEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeMinimizeEventHandler([In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeMoveEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeMoveEventHandler([In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeSizeEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeSizeEventHandler([Out][In] ref bool Cancel);
 	/// <summary>
 	/// NewView arrives as a VARIANT, so the handler has to check its runtime type before using it.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeViewSwitchEventHandler")]
 	public delegate void ExplorerEvents_10_BeforeViewSwitchEventHandler([In][MarshalAs(UnmanagedType.Struct)] object NewView, [In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_CloseEventHandler")]
 	public delegate void ExplorerEvents_10_CloseEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_DeactivateEventHandler")]
 	public delegate void ExplorerEvents_10_DeactivateEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_FolderSwitchEventHandler")]
 	public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_SelectionChangeEventHandler")]
 	public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_ViewSwitchEventHandler")]
 	public delegate void ExplorerEvents_10_ViewSwitchEventHandler();
 	/// <summary>
 	/// NewExplorer passes the created window, and the add-in can attach its per-window handlers
 	/// there.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorersEvents_NewExplorerEventHandler")]
 	public delegate void ExplorersEvents_NewExplorerEventHandler([In][MarshalAs(UnmanagedType.Interface)] Explorer Explorer);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_ActivateEventHandler")]
 	public delegate void InspectorEvents_10_ActivateEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_BeforeMaximizeEventHandler")]
 	public delegate void InspectorEvents_10_BeforeMaximizeEventHandler([Out][In] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_BeforeMinimizeEventHandler")]
 	public delegate void InspectorEvents_10_BeforeMinimizeEventHandler([Out][In] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_BeforeMoveEventHandler")]
 	public delegate void InspectorEvents_10_BeforeMoveEventHandler([Out][In] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_BeforeSizeEventHandler")]
 	public delegate void InspectorEvents_10_BeforeSizeEventHandler([Out][In] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_CloseEventHandler")]
 	public delegate void InspectorEvents_10_CloseEventHandler();
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_DeactivateEventHandler")]
 	public delegate void InspectorEvents_10_DeactivateEventHandler();
 	/// <summary>
 	/// ActivePageName is passed by reference as a BSTR, so it is in-only while marshalled.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorEvents_10_PageChangeEventHandler")]
 	public delegate void InspectorEvents_10_PageChangeEventHandler([In][MarshalAs(UnmanagedType.BStr)] ref string ActivePageName);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.InspectorsEvents_NewInspectorEventHandler")]
 	public delegate void InspectorsEvents_NewInspectorEventHandler([In][MarshalAs(UnmanagedType.Interface)] Inspector Inspector);
 	/// <summary>
 	/// Setting Cancel in Open or Write stops Outlook from opening or saving the item.
 	/// </summary>
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_OpenEventHandler")]
 	public delegate void ItemEvents_10_OpenEventHandler([In][Out] ref bool Cancel);
-	[TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_WriteEventHandler")]
 	public delegate void ItemEvents_10_WriteEventHandler([In][Out] ref bool Cancel);
 }

@@ -4,11 +4,10 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.Outlook
 {
     /// <summary>
-    /// TypeIdentifier ties this local type to Outlook's _NameSpace by Guid; keep the Guid and each
-    /// DispId exactly as Outlook defines them.
+    /// The Guid is Outlook's _NameSpace one; keep the Guid and each DispId exactly as Outlook
+    /// defines them.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("00063002-0000-0000-C000-000000000046")]
     public interface _NameSpace
     {
