@@ -10,6 +10,6 @@ cd "$(dirname "$0")"
 dotnet build myPortalSmartAddin.slnx -nologo -v q
 stubs/Server/start-server.sh
 trap 'kill "$(cat stubs/Server/server.pid)" 2>/dev/null || true' EXIT
-run=(env MONO_IOMAP=all mono stubs/Outlook/bin/Debug/net48/OutlookStandIn.exe "${mailbox[@]}")
+run=(mono stubs/Outlook/bin/Debug/net48/OutlookStandIn.exe "${mailbox[@]}")
 [ -z "${DISPLAY:-}" ] && run=(xvfb-run -a "${run[@]}")
 "${run[@]}"

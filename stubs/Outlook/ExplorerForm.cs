@@ -20,7 +20,7 @@ namespace OutlookStandIn
         private readonly IRibbonExtensibility _ribbonObject;
         private readonly ListView _list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
         private readonly LinkLabel _sender = new LinkLabel { AutoSize = true };
-        private readonly Button _overflow = new Button { Text = "...", AutoSize = true, Visible = false };
+        private readonly Button _overflow = new Button { Text = "...", Size = new Size(28, 20), Visible = false };
         private readonly TextBox _preview = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
         private Ribbon _ribbon, _cardRibbon;
 
@@ -97,7 +97,7 @@ namespace OutlookStandIn
             var items = SelectedItems;
             _explorer.Select(items);
             var mail = items.Length == 1 ? items[0] as OutlookMail : null;
-            _sender.Text = mail == null ? string.Empty : $"{mail.SenderName} <{mail.SenderEmailAddress}>";
+            _sender.Text = mail?.SenderName ?? string.Empty;
             _overflow.Visible = mail != null;
             _preview.Text = mail != null ? $"Subject: {mail.Subject}\r\nReceived: {mail.ReceivedTime}\r\n\r\n{mail.Body}"
                 : items.Length == 1 ? InspectorForm.Describe(items[0]) : string.Empty;

@@ -15,6 +15,7 @@ namespace OutlookStandIn
     {
         private readonly OutlookInspector _inspector;
         private readonly IRibbonExtensibility _ribbonObject;
+        private readonly TextBox _fields;
         private Size _size;
         private bool _shown, _restoring;
 
@@ -25,8 +26,8 @@ namespace OutlookStandIn
             var item = inspector.CurrentItem;
             Text = item + (item is OutlookContact ? " - Contact" : " - Message");
             Size = new Size(520, 480);
-            var fields = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Text = Describe(item) };
-            Controls.Add(fields);
+            _fields = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Text = Describe(item) };
+            Controls.Add(_fields);
             if (item is OutlookContact contact && contact.HasPicture && contact.Picture != null)
                 Controls.Add(new PictureBox { Dock = DockStyle.Left, Width = 120, SizeMode = PictureBoxSizeMode.Zoom, Image = Image.FromStream(new MemoryStream(contact.Picture)) });
         }
@@ -36,7 +37,7 @@ namespace OutlookStandIn
             string.Join(Environment.NewLine, item.GetType().GetProperties()
                 .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType == typeof(DateTime)))
                 .Select(p => new { p.Name, Value = p.GetValue(item)?.ToString() })
-                .Where(f => !string.IsNullOrEmpty(f.Value) && f.Name != "EntryID")
+                .Where(f => !string.IsNullOrEmpty(f.Value) && f.Name != "EntryID" && f.Name != "ContactCardAddress")
                 .Select(f => $"{f.Name}: {f.Value}"));
 
         protected override void OnLoad(EventArgs e)
@@ -52,6 +53,7 @@ namespace OutlookStandIn
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
+            _fields.Select(0, 0);
             _size = Size;
             _shown = true;
         }

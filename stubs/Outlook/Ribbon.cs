@@ -175,7 +175,7 @@ namespace OutlookStandIn
         /// <summary>The ribbon's tabs, each a row of groups.</summary>
         public TabControl BuildTabs()
         {
-            var tabs = new TabControl { Dock = DockStyle.Top, Height = 150 };
+            var tabs = new TabControl { Dock = DockStyle.Top, Height = 148 };
             var pages = new List<TabPage>();
             foreach (var tab in _ui.Descendants().Where(e => e.Name.LocalName == "tab"))
             {
@@ -202,8 +202,10 @@ namespace OutlookStandIn
         private Control BuildGroup(XElement group)
         {
             var control = new RibbonControl(Id(group), _context, (string)group.Attribute("tag"));
-            var box = new GroupBox { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Height = 110 };
-            var row = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Dock = DockStyle.Fill };
+            var box = new GroupBox { Height = 104 };
+            var row = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Location = new Point(6, 16) };
+            void Fit() => box.Width = Math.Max(row.Width + 12, TextRenderer.MeasureText(box.Text, box.Font).Width + 16);
+            row.SizeChanged += (s, e) => Fit();
             box.Controls.Add(row);
             foreach (var element in group.Elements())
             {
@@ -214,6 +216,7 @@ namespace OutlookStandIn
             Track(control.Id, () =>
             {
                 box.Text = Text(group, "label", control);
+                Fit();
                 box.Visible = Flag(group, "visible", control, true);
             });
             return box;
@@ -231,7 +234,7 @@ namespace OutlookStandIn
                     return BuildButton(x);
                 case "box":
                 case "buttonGroup":
-                    var row = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
+                    var row = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false };
                     row.Controls.AddRange(x.Elements().Select(BuildItem).Where(c => c != null).ToArray());
                     return row;
                 default:

@@ -40,6 +40,23 @@ namespace myPortalSmartAddin.Com
 
         #endregion
 
+        /// <summary>
+        /// Until a login the presence shows "not connected".
+        /// </summary>
+        public Session()
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, this, "Session");
+            try
+            {
+                if (Data.GetData().CurrentPresenceStatus == null)
+                    Data.GetData().CurrentPresenceStatus = new PresenceStatus(null, NotConnected, "0", "0", string.Empty, "0", "0");
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "Session");
+            }
+        }
+
         public event EventHandler<ConnectionStatusEventArgs> StatusChanged;
 
         private static Data Data
@@ -66,7 +83,7 @@ namespace myPortalSmartAddin.Com
                         return;
                     XElement session = answer.Element("session");
                     _weakPassword = (string)session.Attribute("weak") == "1";
-                    Data.SessionId = (string)session.Attribute("id");
+                    SetSessionId((string)session.Attribute("id"));
                     Data.SetLoginFlags(false, true);
                     // EventStop and Logout go to this address, even after the settings changed.
                     Data.StorePreviousUserCredentials(userName, password, url);
@@ -411,7 +428,7 @@ namespace myPortalSmartAddin.Com
                 // A newer login started meanwhile: this answer belongs to the session before it.
                 if (!IsCurrent(loop))
                     return;
-                Data.SessionId = string.Empty;
+                SetSessionId(string.Empty);
                 Data.SetLoginFlags(false, false);
                 SetNotConnected();
                 Globals.ThisAddIn.InvalidateRibbon();
@@ -423,6 +440,16 @@ namespace myPortalSmartAddin.Com
             {
                 SiAuto.Main.LeaveMethod(Level.Debug, this, "LoggedOut");
             }
+        }
+
+        /// <summary>
+        /// Kept in the settings too, because the options form reloads Data from them.
+        /// </summary>
+        private static void SetSessionId(string sessionId)
+        {
+            Data.SessionId = sessionId;
+            Properties.Settings.Default.SessionId = sessionId;
+            Data.SaveSettings();
         }
 
         private static void SetNotConnected()
