@@ -50,8 +50,6 @@ namespace Microsoft.Office.Tools.Outlook
         public event EventHandler Startup;
         public event EventHandler Shutdown;
 
-        public CustomTaskPaneCollection CustomTaskPanes { get; set; }
-
         protected IDataHost DataHost => null;
 
         /// <summary>Asks the host's service provider for the host object of the given type.</summary>

@@ -30,6 +30,7 @@ namespace myPortalSmartAddin.Ui
             Controls.Add(_ignoredContactGrid);
 
             ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterScreen;
             Width = 500;
             Height = 300;
 
