@@ -20,7 +20,7 @@ namespace OutlookStandIn
         private readonly IRibbonExtensibility _ribbonObject;
         private readonly ListView _list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
         private readonly LinkLabel _sender = new LinkLabel { AutoSize = true };
-        private readonly Button _overflow = new Button { Text = "...", Size = new Size(28, 20), Visible = false };
+        private readonly Button _overflow = new Button { Text = "...", Size = new Size(36, 22), Visible = false };
         private readonly TextBox _preview = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
         private Ribbon _ribbon, _cardRibbon;
 

@@ -69,6 +69,22 @@ namespace myPortalSmartAddin.Tests
                 "DevOptions", "EnableRibbonContextMenus");
             Server.Start();
             Start(Mailbox);
+            FirstStart = new Dictionary<string, string>
+            {
+                ["options shown"] = OptionsShownAtStart.ToString(), ["SyncIndex"] = Setting("SyncIndex"),
+                ["TimeSpan"] = Setting("TimeSpan"), ["log"] = ReadShared(LogFile)
+            };
+        }
+
+        /// <summary>What the first start (nothing stored but old settings) left: options shown, settings, log.</summary>
+        public readonly Dictionary<string, string> FirstStart;
+
+        public static string ReadShared(string path)
+        {
+            if (!File.Exists(path)) return string.Empty;
+            using (var s = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            using (var r = new StreamReader(s))
+                return r.ReadToEnd();
         }
 
         public void Dispose()
@@ -276,6 +292,14 @@ namespace myPortalSmartAddin.Tests
             UntilUi(() => !AddIn.AppOptionsForm.Visible, "the options dialog to close after the login");
         }
 
+        public void LogOut()
+        {
+            if (!Ui(() => AddIn.Data.LoggedIn))
+                return;
+            Click(Find<Button>(OpenOptions(), "logoutButton"));
+            UntilUi(() => !AddIn.Data.LoggedIn, "logged out");
+        }
+
         /// <summary>Whether Apply is enabled (read on the UI thread).</summary>
         public bool ApplyEnabled => Ui(() => Find<Button>(AddIn.AppOptionsForm, "applyButton").Enabled);
 
@@ -356,6 +380,9 @@ namespace myPortalSmartAddin.Tests
             return Until(() => Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "InspectorForm" && f.Visible)), "the item's window");
         }
 
+        /// <summary>The texts of menu entries (trimmed).</summary>
+        public string[] Labels(IEnumerable<ToolStripItem> items) => Ui(() => items.Select(i => i.Text.Trim()).ToArray());
+
         public T Item<T>(Func<T, bool> match) where T : OutlookItem =>
             App.Stores.SelectMany(s => s.RootFolder.AllItems).OfType<T>().First(match);
 
@@ -390,6 +417,19 @@ namespace myPortalSmartAddin.Tests
         }
 
         #endregion
+
+        /// <summary>The test mailbox with a further contacts folder of many contacts (a sync that takes a while).</summary>
+        public static string BulkMailbox(int count)
+        {
+            var doc = System.Xml.Linq.XDocument.Load(Mailbox);
+            doc.Descendants("Folder").First(f => (string)f.Attribute("Name") == "Contacts").Add(new System.Xml.Linq.XElement("Folder",
+                new System.Xml.Linq.XAttribute("Name", "Bulk"), new System.Xml.Linq.XAttribute("DefaultItemType", "olContactItem"),
+                Enumerable.Range(1, count).Select(i => System.Xml.Linq.XElement.Parse(
+                    $"<Contact FirstName='Bulk' LastName='Contact {i}' BusinessTelephoneNumber='+49 89 {100000 + i}' />"))));
+            var path = Path.Combine(Temp, "bulk.xml");
+            doc.Save(path);
+            return path;
+        }
 
         private static string FindRoot(string dir)
         {
@@ -466,15 +506,7 @@ namespace myPortalSmartAddin.Tests
             File.Delete(pidFile);
         }
 
-        public static string Log
-        {
-            get
-            {
-                using (var s = new FileStream(LogPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-                using (var r = new StreamReader(s))
-                    return r.ReadToEnd();
-            }
-        }
+        public static string Log => Outlook.ReadShared(LogPath);
 
         /// <summary>Where the log stands now; later lines are the answers to what a test does next.</summary>
         public static int Mark() => Log.Length;
