@@ -69,6 +69,14 @@ namespace OutlookStandIn
             SelectionChanged();
         }
 
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            // A window the add-in opened during its start-up (the options dialog) stays in front, as on a desktop.
+            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != this && f.Visible).ToList())
+                form.BringToFront();
+        }
+
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);

@@ -177,13 +177,13 @@ namespace myPortalSmartAddin.Tests
 
             _o.OpenOptions("advancedToolStripButton");
             _o.Click(Control<LinkLabel>("openLogFolderLinkLabel"));
-            Outlook.Until(() => _o.Opened.Contains("explorer.exe /select, \"" + _o.LogFile + "\""), "the log file shown");
+            Outlook.Until(() => _o.Opened.Contains("explorer.exe /select, " + _o.LogFile + "\n"), "the log file shown");
             File.Delete(_o.LogFile);
             _o.Click(Control<LinkLabel>("openLogFolderLinkLabel"));
             var box = _o.Box(Product);
             Assert.Equal("The log folder holds no log files yet.", Outlook.Text(box));
             _o.Answer(box, "OK");
-            Outlook.Until(() => _o.Opened.Contains("explorer.exe /select, \"" + Path.GetDirectoryName(_o.LogFile) + "\""), "the log folder shown");
+            Outlook.Until(() => _o.Opened.Contains("explorer.exe /select, " + Path.GetDirectoryName(_o.LogFile) + "\n"), "the log folder shown");
             _o.Click(Control<Button>("cancelButton"));
         }
 

@@ -4,6 +4,7 @@
 // outcomes (Until). Settings (Mono's registry, the add-in's key and Office's key) are saved, cleared and restored;
 // the log folder and the programs that open a browser or a folder (xdg-open, explorer.exe) live in a temp folder.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -35,7 +36,8 @@ namespace myPortalSmartAddin.Tests
         private static readonly string[] IsolatedKeys = { SettingsKey.Substring(0, SettingsKey.IndexOf('\\', 9)), @"Software\Microsoft\Office" };
         private static readonly Type HostType = typeof(OutlookApplication).Assembly.GetType("OutlookStandIn.ExplorerForm");
         private readonly List<SavedKey> _saved = new List<SavedKey>();
-        private Thread _thread;
+        private readonly BlockingCollection<Action> _starts = new BlockingCollection<Action>();
+        private readonly ManualResetEventSlim _closed = new ManualResetEventSlim(true);
 
         public OutlookApplication App { get; private set; }
         public ThisAddIn AddIn { get; private set; }
@@ -68,6 +70,16 @@ namespace myPortalSmartAddin.Tests
             Store("EnableLogging", "True", "LogLevel", "Everything", "SyncIndex", "0", "TimeSpan", "Minutes",
                 "DevOptions", "EnableRibbonContextMenus");
             Server.Start();
+            var ui = new Thread(() =>
+            {
+                Application.ThreadException += (s, e) => File.AppendAllText(Path.Combine(Temp, "ui-errors.txt"), e.Exception + "\n");
+                foreach (var start in _starts.GetConsumingEnumerable())
+                    start();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            _describe = Describe;
             Start(Mailbox);
             FirstStart = new Dictionary<string, string>
             {
@@ -92,6 +104,7 @@ namespace myPortalSmartAddin.Tests
             try { Close(); }
             finally
             {
+                _starts.CompleteAdding();
                 Server.Stop();
                 foreach (var key in IsolatedKeys)
                     Registry.CurrentUser.DeleteSubKeyTree(key, false);
@@ -102,17 +115,21 @@ namespace myPortalSmartAddin.Tests
 
         #region Start, close, restart
 
-        /// <summary>Starts Outlook as Program.cs does: the mailbox, the add-in (Load), its ribbon object, the main window.</summary>
-        public void Start(string mailbox, CultureInfo culture = null)
+        /// <summary>
+        /// Starts Outlook as Program.cs does: the mailbox, the add-in (Load), its ribbon object, the main window. Every
+        /// start runs on the same UI thread (Mono's WinForms posts to the first UI thread for good).
+        /// </summary>
+        private void Start(string mailbox, CultureInfo culture = null)
         {
             var shown = new ManualResetEventSlim();
             Exception failed = null;
-            _thread = new Thread(() =>
+            _closed.Reset();
+            _starts.Add(() =>
             {
+                var original = Thread.CurrentThread.CurrentCulture;
                 try
                 {
-                    if (culture != null)
-                        Thread.CurrentThread.CurrentCulture = culture;
+                    Thread.CurrentThread.CurrentCulture = culture ?? original;
                     App = new OutlookApplication(mailbox);
                     AddIn = new ThisAddIn(new Factory(), App);
                     AddIn.Load();
@@ -124,16 +141,21 @@ namespace myPortalSmartAddin.Tests
                     // like Program.cs: the add-in's last requests (event stop, logout) go out asynchronously
                     for (var until = DateTime.Now.AddSeconds(2); DateTime.Now < until; Thread.Sleep(50))
                         Application.DoEvents();
+                    // the process would end here: the add-in's other windows go with it
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                        form.Dispose();
                 }
                 catch (Exception e)
                 {
                     failed = e;
                     shown.Set();
                 }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = original;
+                    _closed.Set();
+                }
             });
-            _thread.SetApartmentState(ApartmentState.STA);
-            _thread.IsBackground = true;
-            _thread.Start();
             if (!shown.Wait(TimeSpan.FromSeconds(60)) || failed != null)
                 throw new XunitException("The stand-in Outlook did not start: " + failed);
         }
@@ -141,13 +163,11 @@ namespace myPortalSmartAddin.Tests
         /// <summary>Closes the main window as the user does (Shutdown) and waits until Outlook has ended.</summary>
         public void Close()
         {
-            if (_thread == null)
+            if (_closed.IsSet)
                 return;
-            if (Window != null && !Window.IsDisposed)
-                Later(Window.Close);
-            if (!_thread.Join(TimeSpan.FromSeconds(30)))
+            Later(Window.Close);
+            if (!_closed.Wait(TimeSpan.FromSeconds(30)))
                 throw new XunitException("Outlook did not close");
-            _thread = null;
         }
 
         /// <summary>
@@ -188,8 +208,20 @@ namespace myPortalSmartAddin.Tests
                 if (!Equals(value, default(T)))
                     return value;
                 if (DateTime.Now > until)
-                    throw new XunitException("Timed out waiting for: " + what);
+                    throw new XunitException("Timed out waiting for: " + what + "\nAdd-in: " + _describe?.Invoke() + "\nServer log (end):\n"
+                        + Server.Log.Substring(Math.Max(0, Server.Log.Length - 1500)) + "\nUI errors:\n" + ReadShared(Path.Combine(Temp, "ui-errors.txt")));
             }
+        }
+
+        private static Func<string> _describe;
+
+        /// <summary>The add-in's login state and open windows, for a failure message (not waiting long for a busy UI).</summary>
+        private string Describe()
+        {
+            var d = AddIn?.Data;
+            var forms = Window.BeginInvoke(new Func<string>(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+            return d == null ? "not started" : $"LoggedIn={d.LoggedIn} TryLogin={d.TryLogin} User={d.Username} Presence={d.CurrentPresenceStatus?._state}"
+                + " Windows: " + (forms.AsyncWaitHandle.WaitOne(2000) ? Window.EndInvoke(forms) : "(UI busy)");
         }
 
         public void UntilUi(Func<bool> probe, string what, int seconds = 20) => Until(() => Ui(probe), what, seconds);
@@ -357,7 +389,7 @@ namespace myPortalSmartAddin.Tests
         /// <summary>Opens a (dynamic) menu entry: its content is asked for, as when the mouse rests on it.</summary>
         public ToolStripItem[] Open(ToolStripItem entry) => Ui(() =>
         {
-            Call(entry, "OnDropDownOpening", EventArgs.Empty);
+            Call(entry, "OnDropDownShow", EventArgs.Empty);
             return ((ToolStripMenuItem)entry).DropDownItems.Cast<ToolStripItem>().ToArray();
         });
 

@@ -31,8 +31,7 @@ namespace myPortalSmartAddin.Tests
             Assert.All(buttons.Values, b => Assert.NotNull(_o.Ui(() => b.Image)));
             Assert.Equal("Synchronize now" + Environment.NewLine + "Import your Outlook contacts into your phone book on the server. Available while you are logged in.",
                 _o.Ui(() => tips.GetToolTip(buttons["Synchronize now"])));
-            Assert.True(_o.Ui(() => buttons["Synchronize now"].Enabled));
-
+            _o.UntilUi(() => buttons["Synchronize now"].Enabled, "Synchronize now enabled while logged in");
             _o.LogOut();
             _o.UntilUi(() => !buttons["Synchronize now"].Enabled, "Synchronize now disabled after the logout");
             _o.LogIn();

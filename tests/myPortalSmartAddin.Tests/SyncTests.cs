@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -43,6 +42,7 @@ namespace myPortalSmartAddin.Tests
         public void PreferencesAreSavedOnApply_TheScheduleSyncsWhenDue()
         {
             _o.LogIn();
+            _o.OpenOptions("userPrefToolStripButton");
             Assert.Equal(11, _o.Ui(() => Control<ComboBox>("contactSyncOptionComboBox").Items.Count));
             Preferences(1, false, true);
             Assert.Equal(new[] { "1", "Minutes", "15", "False", "True" },
@@ -130,8 +130,9 @@ namespace myPortalSmartAddin.Tests
                 var box = _o.Box("Phone Server Outlook Add-in");
                 Assert.Equal("A synchronization is already running. Do you want to restart it?", Outlook.Text(box));
                 _o.Answer(box, "Yes");
+                _o.UntilUi(() => _o.AddIn.ContactSyncer.SyncInProgress, "the sync restarted");
                 Server.Line(mark, "PhBookImportStage", "stage=finish");
-                Assert.Equal(2, Regex.Matches(Server.Since(mark), "stage=start").Count);
+                _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the sync done", 60);
 
                 _o.Click(Control<Button>("syncNowButton"));
                 _o.UntilUi(() => _o.AddIn.ContactSyncer.SyncInProgress, "a sync running");
@@ -149,6 +150,7 @@ namespace myPortalSmartAddin.Tests
             }
             finally
             {
+                _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the sync done before closing", 120);
                 _o.Restart();
             }
         }

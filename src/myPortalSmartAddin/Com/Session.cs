@@ -108,7 +108,13 @@ namespace myPortalSmartAddin.Com
                 {
                     if (!IsCurrent(loop))
                         return;
+                    // Logged out now, also when the answers of the EventStop and Logout before this login came too late
+                    // to count.
                     Data.SetLoginFlags(false, false);
+                    SetNotConnected();
+                    Globals.ThisAddIn.InvalidateRibbon();
+                    if (Globals.ThisAddIn.AppOptionsForm != null)
+                        Globals.ThisAddIn.AppOptionsForm.UserPrefToolStripButtonEnabled = false;
                     RaiseStatus(ConnectionStatus.Error, Command.Login, error, longError);
                 });
             }

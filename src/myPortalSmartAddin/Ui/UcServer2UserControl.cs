@@ -93,7 +93,7 @@ namespace myPortalSmartAddin.Ui
         // "******", while AdminPassword holds the real value.
         Password = ConcealPasswordString(Globals.ThisAddIn.Data.Password, '*');
 
-        // The link is built from the address and username in the boxes at this moment.
+        // The link is built from the address and username in the boxes, here and whenever either changes.
         SetLinkToAssistant();
 
         //For cursor focus easier validating change
@@ -332,6 +332,7 @@ namespace myPortalSmartAddin.Ui
       try
       {
         Globals.ThisAddIn.Data.ServerIp = IpAddress;
+        SetLinkToAssistant();
 
         //Update with new change
         if (DirtyFired != null && !Helpers.Validation.HasValidationErrors(this.Controls))
@@ -362,6 +363,7 @@ namespace myPortalSmartAddin.Ui
       try
       {
         Globals.ThisAddIn.Data.Username = Username;
+        SetLinkToAssistant();
 
         //Update with new change
         if (DirtyFired != null && !Helpers.Validation.HasValidationErrors(this.Controls))
