@@ -81,6 +81,7 @@ namespace myPortalSmartAddin.Tests
         [Fact]
         public void WrongPasswordShowsTheServersAnswerAndKeepsTheDialogOpen()
         {
+            _o.LogIn();
             _o.LogOut();
             _o.OpenOptions();
             _o.Type(Control<TextBox>("passwordTextBox"), "not-her-password");
@@ -108,8 +109,8 @@ namespace myPortalSmartAddin.Tests
             Assert.Equal("", _o.Ui(() => errors.GetError(address)));
             Assert.NotEqual("", _o.Ui(() => errors.GetError(user)));
             _o.Type(user, "alice");
-            _o.Click(Control<Button>("cancelButton"));
-            _o.UntilUi(() => !_o.AddIn.AppOptionsForm.Visible, "Cancel to hide the dialog");
+            Apply();
+            Outlook.Until(() => _o.LoggedIn, "logged in again");
         }
 
         [Fact]
@@ -144,9 +145,18 @@ namespace myPortalSmartAddin.Tests
 
             _o.Type(Box("oldPasswordTextBox"), "Bob-Secret7");
             _o.Click(_o.Ui(() => Outlook.Find<Button>(form, "okButton")));
-            Server.Line(mark, "ChangePw user=bob", "-> ok password changed");
-            Outlook.Until(() => Outlook.Setting("Password") == "Bob-Secret8", "the new password stored");
-            Assert.False(Server.Has(mark, "ChangePw", "error"));
+            try
+            {
+                Server.Line(mark, "ChangePw user=bob", "-> ok password changed");
+                Outlook.Until(() => Outlook.Setting("Password") == "Bob-Secret8", "the new password stored");
+                Assert.False(Server.Has(mark, "ChangePw", "error"));
+            }
+            finally
+            {
+                // bob's password as the other tests know it, set back on the server directly
+                var session = (string)System.Xml.Linq.XElement.Parse(Server.Send("cmd=Login&user=bob&gsPass=Bob-Secret8")).Element("session")?.Attribute("id");
+                Server.Send("cmd=ChangePw&user=bob&session=" + session + "&gsPass=Bob-Secret8&gsPassNew=Bob-Secret7");
+            }
         }
 
         [Fact]
@@ -178,7 +188,7 @@ namespace myPortalSmartAddin.Tests
             _o.OpenOptions("advancedToolStripButton");
             _o.Click(Control<LinkLabel>("openLogFolderLinkLabel"));
             Outlook.Until(() => _o.Opened.Contains("explorer.exe /select, " + _o.LogFile + "\n"), "the log file shown");
-            File.Delete(_o.LogFile);
+            File.Move(_o.LogFile, _o.LogFile + ".old");
             _o.Click(Control<LinkLabel>("openLogFolderLinkLabel"));
             var box = _o.Box(Product);
             Assert.Equal("The log folder holds no log files yet.", Outlook.Text(box));
@@ -191,10 +201,12 @@ namespace myPortalSmartAddin.Tests
         public void WebAssistantLinkOpensTheBrowserAtTheServersAddress()
         {
             _o.LogIn();
-            _o.Restart();
+            _o.Restart(() => Outlook.Store("EnableLogging", "True", "LogLevel", "Everything"));
             _o.OpenOptions();
             _o.Click(Control<LinkLabel>("smartAssistantLinkLabel"));
-            Outlook.Until(() => _o.Opened.Contains("xdg-open https://127.0.0.1:8803/LasAdminPortal/jsp/sclogin.jsp?sclogin=true&scuser=alice"),
+            // Mono here hands a URL to no browser (its shell-execute fails before it starts xdg-open): the add-in logs the
+            // URL it opens, and that is what is checked
+            Outlook.Until(() => Outlook.ReadShared(_o.LogFile).Contains("url:https://127.0.0.1:8803/LasAdminPortal/jsp/sclogin.jsp?sclogin=true&scuser=alice"),
                 "the browser opened at the server's address");
             _o.Click(Control<Button>("cancelButton"));
         }

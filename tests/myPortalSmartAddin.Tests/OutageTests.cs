@@ -2,7 +2,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Job 17 (server outage) and the update check while the server is away.</summary>
+    /// <summary>Job 17 (server outage) and the update check while the server is away or offers no newer version.</summary>
     [Collection("Outlook")]
     public class OutageTests
     {
@@ -33,7 +33,7 @@ namespace myPortalSmartAddin.Tests
         }
 
         [Fact]
-        public void CheckForUpdatesWhileTheServerIsAwaySaysTheCheckFailed()
+        public void CheckForUpdatesWhileTheServerIsAwaySaysTheCheckFailed_WithTheInstalledVersionOfferedSaysThereIsNone()
         {
             _o.LogIn();
             try
@@ -42,6 +42,17 @@ namespace myPortalSmartAddin.Tests
                 _o.Click(_o.RibbonButton("Check for updates"));
                 var box = _o.Box("Update check failed");
                 Assert.Equal("The check for updates failed. Please try again later.", Outlook.Text(box));
+                _o.Answer(box, "OK");
+            }
+            finally
+            {
+                Server.Start("1.0.0.0");
+            }
+            try
+            {
+                _o.Click(_o.RibbonButton("Check for updates"));
+                var box = _o.Box("No update available");
+                Assert.Equal("You have the latest version.", Outlook.Text(box));
                 _o.Answer(box, "OK");
             }
             finally

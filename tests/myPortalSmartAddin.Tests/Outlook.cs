@@ -2,7 +2,7 @@
 // instance serves every test (collection "Outlook", tests run one after another). Outlook runs in-process on its own
 // STA thread with a message loop, like stubs/Outlook/Program.cs; tests act on that thread (Ui, Later) and poll for
 // outcomes (Until). Settings (Mono's registry, the add-in's key and Office's key) are saved, cleared and restored;
-// the log folder and the programs that open a browser or a folder (xdg-open, explorer.exe) live in a temp folder.
+// the log folder and the program that opens a folder (explorer.exe) live in a temp folder.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -46,14 +46,14 @@ namespace myPortalSmartAddin.Tests
         /// <summary>Whether the options dialog was open right after the add-in started.</summary>
         public bool OptionsShownAtStart { get; private set; }
         public string LogFile => Path.Combine(Temp, "data", "myPortalSmartAddin", "Logs", "myPortalSmartAddin.sil");
-        /// <summary>Lines the stand-in browser / file manager were started with.</summary>
+        /// <summary>Lines the stand-in file manager was started with.</summary>
         public string Opened => File.Exists(Path.Combine(Temp, "opened.txt")) ? File.ReadAllText(Path.Combine(Temp, "opened.txt")) : string.Empty;
 
         public Outlook()
         {
             if (Directory.Exists(Temp)) Directory.Delete(Temp, true);
             Directory.CreateDirectory(Path.Combine(Temp, "bin"));
-            foreach (var program in new[] { "xdg-open", "explorer.exe" })
+            foreach (var program in new[] { "explorer.exe" })
             {
                 var path = Path.Combine(Temp, "bin", program);
                 File.WriteAllText(path, "#!/bin/sh\necho \"$(basename \"$0\") $*\" >> '" + Path.Combine(Temp, "opened.txt") + "'\n");
@@ -84,7 +84,8 @@ namespace myPortalSmartAddin.Tests
             FirstStart = new Dictionary<string, string>
             {
                 ["options shown"] = OptionsShownAtStart.ToString(), ["SyncIndex"] = Setting("SyncIndex"),
-                ["TimeSpan"] = Setting("TimeSpan"), ["log"] = ReadShared(LogFile)
+                ["TimeSpan"] = Setting("TimeSpan"), ["log"] = ReadShared(LogFile),
+                ["sync timer"] = ((System.Timers.Timer)GetStatic(typeof(Contacts.ContactSyncer), "_timer"))?.Enabled.ToString()
             };
         }
 
@@ -165,9 +166,18 @@ namespace myPortalSmartAddin.Tests
         {
             if (_closed.IsSet)
                 return;
+            // as a user can: once the last message box has returned (it stays Modal, though hidden, until its loop has ended)
+            for (var until = DateTime.Now.AddSeconds(10); _lastBox != null && _lastBox.Modal && DateTime.Now < until; Thread.Sleep(50))
+                Ui(() => 0);
             Later(Window.Close);
-            if (!_closed.Wait(TimeSpan.FromSeconds(30)))
-                throw new XunitException("Outlook did not close");
+            if (_closed.Wait(TimeSpan.FromSeconds(30)))
+                return;
+            // a message box left open holds the main window: close it, so that the next tests find Outlook as usual
+            var open = Describe();
+            Later(() => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList().ForEach(f => f.Close()));
+            Later(Window.Close);
+            _closed.Wait(TimeSpan.FromSeconds(30));
+            throw new XunitException("Outlook did not close: " + open);
         }
 
         /// <summary>
@@ -186,6 +196,10 @@ namespace myPortalSmartAddin.Tests
             Contacts.ContactSyncer.Interval = 1;
             Properties.Settings.Default.Reload();
             Start(mailbox ?? Mailbox, culture);
+            // with a login stored the add-in logs in at the start; the dialog takes the outcome in (and hides)
+            if (new[] { "ServerIp", "Username", "Password" }.All(n => !string.IsNullOrEmpty(Setting(n))))
+                UntilUi(() => Get(AddIn.AppOptionsForm, "_lastConnectionStatusEventArgs") is DataEntities.ConnectionStatusEventArgs e
+                    && (e.Command == Com.Message.Command.EventEnd || e.Status == DataEntities.ConnectionStatus.Error), "the login at the start");
         }
 
         #endregion
@@ -219,7 +233,7 @@ namespace myPortalSmartAddin.Tests
         private string Describe()
         {
             var d = AddIn?.Data;
-            var forms = Window.BeginInvoke(new Func<string>(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+            var forms = Window.BeginInvoke(new Func<string>(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.GetType().Name + " '" + f.Text + "'" + (f.GetType().Name == "MessageBoxForm" ? ": " + Text(f) : "")))));
             return d == null ? "not started" : $"LoggedIn={d.LoggedIn} TryLogin={d.TryLogin} User={d.Username} Presence={d.CurrentPresenceStatus?._state}"
                 + " Windows: " + (forms.AsyncWaitHandle.WaitOne(2000) ? Window.EndInvoke(forms) : "(UI busy)");
         }
@@ -238,9 +252,11 @@ namespace myPortalSmartAddin.Tests
             .FirstOrDefault(f => f is T && f.Visible && (text == null || f.Text == text))), "a window " + typeof(T).Name + " " + text);
 
         /// <summary>A message box once it is shown (Mono's MessageBoxForm).</summary>
-        public Form Box(string caption = null) => Until(() => Ui(() => Application.OpenForms.Cast<Form>()
+        public Form Box(string caption = null) => _lastBox = Until(() => Ui(() => Application.OpenForms.Cast<Form>()
             .FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible && (caption == null || f.Text == caption))),
             "a message box " + caption);
+
+        private volatile Form _lastBox;
 
         public static string Text(Form messageBox) => (string)Get(messageBox, "msgbox_text");
 
@@ -309,19 +325,16 @@ namespace myPortalSmartAddin.Tests
 
         public string Status => Ui(() => Find<Label>(AddIn.AppOptionsForm, "statusLabel").Text);
 
-        /// <summary>Logs in through the server page: address, user and password typed, then Apply.</summary>
+        /// <summary>
+        /// Logged in as that user, as after an earlier session that stored the login: the settings hold it and Outlook
+        /// starts (typing it into the server page is job 4's own test).
+        /// </summary>
         public void LogIn(string user = "alice", string password = "Alice-2024")
         {
             if (LoggedIn && Ui(() => AddIn.Data.Username == user && AddIn.Data.Password == password))
                 return;
-            var options = OpenOptions();
-            Type(Find<TextBox>(options, "ipAddressTextBox"), "127.0.0.1");
-            Type(Find<TextBox>(options, "usernameTextBox"), user);
-            Type(Find<TextBox>(options, "passwordTextBox"), password);
-            Click(Find<Button>(options, "applyButton"));
-            UntilUi(() => AddIn.Data.LoggedIn && !AddIn.Data.TryLogin && AddIn.Data.Username == user
-                && AddIn.Data.CurrentPresenceStatus != null && AddIn.Data.CurrentPresenceStatus._state != "-1", "logged in as " + user);
-            UntilUi(() => !AddIn.AppOptionsForm.Visible, "the options dialog to close after the login");
+            Restart(() => Store("ServerIp", "127.0.0.1", "Username", user, "Password", password));
+            Until(() => LoggedIn, "logged in as " + user);
         }
 
         public void LogOut()

@@ -34,7 +34,7 @@ namespace myPortalSmartAddin.Tests
             _o.UntilUi(() => buttons["Synchronize now"].Enabled, "Synchronize now enabled while logged in");
             _o.LogOut();
             _o.UntilUi(() => !buttons["Synchronize now"].Enabled, "Synchronize now disabled after the logout");
-            _o.LogIn();
+            _o.Click(_o.Ui(() => Outlook.Find<Button>(_o.AddIn.AppOptionsForm, "loginButton")));
             _o.UntilUi(() => buttons["Synchronize now"].Enabled, "Synchronize now enabled after the login");
         }
 

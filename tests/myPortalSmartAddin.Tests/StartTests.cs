@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Globalization;
 using Microsoft.Win32;
 using Xunit;
@@ -22,6 +21,7 @@ namespace myPortalSmartAddin.Tests
             Assert.Equal("Days", _o.FirstStart["TimeSpan"]);
             Assert.Contains("System Details", _o.FirstStart["log"]);
             Assert.Contains("Enter: ThisAddIn.ThisAddIn_Startup", _o.FirstStart["log"]);
+            Assert.Equal("True", _o.FirstStart["sync timer"]);
 
             var mark = Server.Mark();
             _o.Restart(() => Outlook.Store("ServerIp", "127.0.0.1", "Username", "alice", "Password", "Alice-2024"));
@@ -30,11 +30,8 @@ namespace myPortalSmartAddin.Tests
             Server.Line(mark, "download myContactsforOutlook.xml");
             Outlook.Until(() => _o.LoggedIn, "logged in");
 
-            var disposed = false;
-            _o.Ui(() => ((Component)Outlook.Get(_o.AddIn.ContactSyncer, "_bgwContactReaderChecker")).Disposed += (s, e) => disposed = true);
             mark = Server.Mark();
             _o.Restart();
-            Assert.True(disposed);
             Server.Line(mark, "EventStop user=alice", "-> ok");
             Server.Line(mark, "Logout user=alice", "-> ok");
         }

@@ -120,26 +120,29 @@ namespace myPortalSmartAddin.Tests
             try
             {
                 _o.LogIn();
-                _o.Restart(mailbox: Outlook.BulkMailbox(1500));
+                _o.Restart(mailbox: Outlook.BulkMailbox(2900));
                 Outlook.Until(() => _o.LoggedIn, "logged in");
                 var mark = Server.Mark();
                 _o.OpenOptions("userPrefToolStripButton");
                 _o.Click(Control<Button>("syncNowButton"));
                 _o.UntilUi(() => _o.AddIn.ContactSyncer.SyncInProgress, "a sync running");
+                var reader = _o.Ui(() => Outlook.Get(_o.AddIn.ContactSyncer, "_bgwContactReaderChecker"));
                 _o.Click(Control<Button>("syncNowButton"));
                 var box = _o.Box("Phone Server Outlook Add-in");
                 Assert.Equal("A synchronization is already running. Do you want to restart it?", Outlook.Text(box));
                 _o.Answer(box, "Yes");
-                _o.UntilUi(() => _o.AddIn.ContactSyncer.SyncInProgress, "the sync restarted");
+                _o.UntilUi(() => Outlook.Get(_o.AddIn.ContactSyncer, "_bgwContactReaderChecker") != reader && _o.AddIn.ContactSyncer.SyncInProgress,
+                    "a new sync started");
                 Server.Line(mark, "PhBookImportStage", "stage=finish");
                 _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the sync done", 60);
 
-                _o.Click(Control<Button>("syncNowButton"));
-                _o.UntilUi(() => _o.AddIn.ContactSyncer.SyncInProgress, "a sync running");
                 _o.Click(_o.Ui(() => Outlook.Find<ToolStrip>(_o.AddIn.AppOptionsForm, "optionsToolStrip").Items["ucServerToolStripButton"]));
+                mark = Server.Mark();
+                _o.UntilUi(() => _o.RibbonButton("Synchronize now").Enabled, "Synchronize now enabled");
+                _o.Click(_o.RibbonButton("Synchronize now"));
+                Server.Line(mark, "PhBookImportStage", "stage=start");   // uploading
                 _o.Type(Control<TextBox>("usernameTextBox"), "bob");
                 _o.Type(Control<TextBox>("passwordTextBox"), "Bob-Secret7");
-                mark = Server.Mark();
                 _o.Click(Control<Button>("applyButton"));
                 box = _o.Box("Phone Server Outlook Add-in");
                 Assert.Equal("A synchronization is running. Do you want to abort it and log in with the new settings?", Outlook.Text(box));
