@@ -761,16 +761,8 @@ namespace myPortalSmartAddin
                     AppOptionsForm = new ApplicationOptionsForm();
                 }
 
-                try
-                {
-                    EnumerateOutlookAccountsDisplayList();
-                    EnumerateOutlookStoresDisplayList();
-                }
-                catch (Exception ex)
-                {
-                    // the lists are only logged; a store that can't be read must not stop the start
-                    SiAuto.Main.LogException(ex);
-                }
+                EnumerateOutlookAccountsDisplayList();
+                EnumerateOutlookStoresDisplayList();
 
                 Data.CheckConfiguration();
             }

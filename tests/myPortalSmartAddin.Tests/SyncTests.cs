@@ -153,7 +153,13 @@ namespace myPortalSmartAddin.Tests
             }
             finally
             {
-                _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the sync done before closing", 120);
+                // the aborted upload leaves its contacts queued, so a later read may pass the 3000 limit and say so: OK
+                _o.UntilUi(() =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                        box.Controls.OfType<Button>().First().PerformClick();
+                    return !_o.AddIn.ContactSyncer.SyncInProgress;
+                }, "the sync done before closing", 120);
                 _o.Restart();
             }
         }
