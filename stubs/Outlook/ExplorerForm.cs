@@ -36,10 +36,12 @@ namespace OutlookStandIn
             _list.Columns.Add("Name / Subject", 300);
             _list.Columns.Add("E-mail / From", 250);
             _list.Columns.Add("Folder", 250);
+            _list.BeginUpdate();   // one layout for the whole list, not one for each item (slow with thousands)
             foreach (var contact in app.AllContacts)
                 _list.Items.Add(new ListViewItem(new[] { contact.ToString(), contact.Email1Address, contact.Folder.FolderPath }) { Tag = contact });
             foreach (var mail in app.AllMails)
                 _list.Items.Add(new ListViewItem(new[] { mail.Subject, mail.SenderName, mail.Folder.FolderPath }) { Tag = mail });
+            _list.EndUpdate();
             _list.SelectedIndexChanged += (s, e) => SelectionChanged();
             _list.MouseUp += List_MouseUp;
             _list.DoubleClick += (s, e) => OpenSelected();
