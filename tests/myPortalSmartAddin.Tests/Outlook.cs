@@ -341,7 +341,9 @@ namespace myPortalSmartAddin.Tests
         {
             if (!Ui(() => AddIn.Data.LoggedIn))
                 return;
-            Click(Find<Button>(OpenOptions(), "logoutButton"));
+            var logout = Find<Button>(OpenOptions(), "logoutButton");
+            UntilUi(() => logout.Enabled, "Logout enabled");   // as a user waits: disabled while a login still runs
+            Click(logout);
             UntilUi(() => !AddIn.Data.LoggedIn, "logged out");
         }
 
