@@ -28,6 +28,7 @@ namespace myPortalSmartAddin.Tests
                 Server.Start();
             }
             Outlook.Until(() => _o.LoggedIn, "logged in again when the server is back", 90);
+            _o.UntilLoginDone("the login's end taken in");   // the dialog hides then: the next test finds it so
             Server.Line(0, "Getversion -> ok");
             Server.Line(0, "Login user=alice", "-> ok");
         }

@@ -198,9 +198,13 @@ namespace myPortalSmartAddin.Tests
             Start(mailbox ?? Mailbox, culture);
             // with a login stored the add-in logs in at the start; the dialog takes the outcome in (and hides)
             if (new[] { "ServerIp", "Username", "Password" }.All(n => !string.IsNullOrEmpty(Setting(n))))
-                UntilUi(() => Get(AddIn.AppOptionsForm, "_lastConnectionStatusEventArgs") is DataEntities.ConnectionStatusEventArgs e
-                    && (e.Command == Com.Message.Command.EventEnd || e.Status == DataEntities.ConnectionStatus.Error), "the login at the start");
+                UntilLoginDone("the login at the start");
         }
+
+        /// <summary>Waits until the dialog has taken in a login's outcome (after a clean one it has hidden).</summary>
+        public void UntilLoginDone(string what) =>
+            UntilUi(() => Get(AddIn.AppOptionsForm, "_lastConnectionStatusEventArgs") is DataEntities.ConnectionStatusEventArgs e
+                && (e.Command == Com.Message.Command.EventEnd || e.Status == DataEntities.ConnectionStatus.Error), what);
 
         #endregion
 
@@ -341,9 +345,7 @@ namespace myPortalSmartAddin.Tests
         {
             if (!Ui(() => AddIn.Data.LoggedIn))
                 return;
-            var logout = Find<Button>(OpenOptions(), "logoutButton");
-            UntilUi(() => logout.Enabled, "Logout enabled");   // as a user waits: disabled while a login still runs
-            Click(logout);
+            Click(Find<Button>(OpenOptions(), "logoutButton"));
             UntilUi(() => !AddIn.Data.LoggedIn, "logged out");
         }
 
