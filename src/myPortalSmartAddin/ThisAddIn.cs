@@ -335,7 +335,7 @@ namespace myPortalSmartAddin
                                                             store.IsCachedExchange,
                                                             store.IsInstantSearchEnabled,
                                                             store.IsOpen,
-                                                            store.IsDataFileStore ? ".pst" : ".ost",
+                                                            store.IsDataFileStore ? (store.IsCachedExchange ? ".ost" : ".pst") : string.Empty,
                                                             Environment.NewLine);
                     Marshal.ReleaseComObject(store);
                 }

@@ -66,7 +66,9 @@ namespace myPortalSmartAddin.Tests
             Apply();
             Outlook.Until(() => _o.LoggedIn, "logged in");
             Server.Line(mark, "Login user=alice", "-> ok");
-            Assert.Equal(new[] { "127.0.0.1", "alice", "Alice-2024" }, new[] { "ServerIp", "Username", "Password" }.Select(Outlook.Setting));
+            Assert.Equal(new[] { "127.0.0.1", "alice" }, new[] { "ServerIp", "Username" }.Select(Outlook.Setting));
+            Assert.DoesNotContain("Alice-2024", Outlook.Setting("Password"));
+            Assert.Equal("Alice-2024", Outlook.Password());
             Outlook.Until(() => _o.Status == "Logged in", "the status Logged in");
 
             _o.OpenOptions();
@@ -148,7 +150,7 @@ namespace myPortalSmartAddin.Tests
             try
             {
                 Server.Line(mark, "ChangePw user=bob", "-> ok password changed");
-                Outlook.Until(() => Outlook.Setting("Password") == "Bob-Secret8", "the new password stored");
+                Outlook.Until(() => Outlook.Password() == "Bob-Secret8", "the new password stored");
                 Assert.False(Server.Has(mark, "ChangePw", "error"));
             }
             finally

@@ -354,6 +354,10 @@ namespace myPortalSmartAddin.Tests
 
         public static string Setting(string name) => (string)Registry.CurrentUser.OpenSubKey(SettingsKey)?.GetValue(name);
 
+        /// <summary>The stored password, decrypted for this user as the add-in reads it.</summary>
+        public static string Password() => System.Text.Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(
+            Convert.FromBase64String(Setting("Password")), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+
         public static void Store(params string[] nameValues)
         {
             using (var key = Registry.CurrentUser.CreateSubKey(SettingsKey))

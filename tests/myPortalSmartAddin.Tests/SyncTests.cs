@@ -136,6 +136,16 @@ namespace myPortalSmartAddin.Tests
                 Server.Line(mark, "PhBookImportStage", "stage=finish");
                 _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the sync done", 60);
 
+                // restarted while uploading: the cancelled upload's end leaves the new one the login it read
+                mark = Server.Mark();
+                _o.Click(Control<Button>("syncNowButton"));
+                Server.Line(mark, "PhBookImportStage", "stage=start");
+                _o.Click(Control<Button>("syncNowButton"));
+                _o.Answer(_o.Box("Phone Server Outlook Add-in"), "Yes");
+                _o.UntilUi(() => !_o.AddIn.ContactSyncer.SyncInProgress, "the restarted sync done", 60);
+                Outlook.Until(() => Server.Since(mark).Split('\n').Count(l => l.Contains("stage=finish")) == 2, "the restarted sync's finish");
+                Assert.DoesNotContain("invalid session", Server.Since(mark));
+
                 _o.Click(_o.Ui(() => Outlook.Find<ToolStrip>(_o.AddIn.AppOptionsForm, "optionsToolStrip").Items["ucServerToolStripButton"]));
                 mark = Server.Mark();
                 _o.UntilUi(() => _o.RibbonButton("Synchronize now").Enabled, "Synchronize now enabled");
@@ -153,7 +163,7 @@ namespace myPortalSmartAddin.Tests
             }
             finally
             {
-                // the aborted upload leaves its contacts queued, so a later read may pass the 3000 limit and say so: OK
+                // a sync may still run after the abort: wait for it, answering any message box, before closing
                 _o.UntilUi(() =>
                 {
                     foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())

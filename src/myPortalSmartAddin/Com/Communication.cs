@@ -93,7 +93,7 @@ namespace myPortalSmartAddin.Com
                                     // The query string already built holds no company-based name,
                                     // so it is appended to the URI here.
                                     parameters.Add("firstname", parameters["company"]);
-                                    uri = uri + "&firstname=" + parameters["firstname"];
+                                    uri = uri + "&firstname=" + WebUtility.UrlEncode(parameters["firstname"]);
                                 }
                                 else
                                 {
@@ -128,7 +128,7 @@ namespace myPortalSmartAddin.Com
                                 {
                                     parameters.Remove("firstname");
                                     parameters.Add("firstname", parameters["company"]);
-                                    uri = uri + "&firstname=" + parameters["firstname"];
+                                    uri = uri + "&firstname=" + WebUtility.UrlEncode(parameters["firstname"]);
                                 }
                                 else
                                 {
@@ -184,8 +184,8 @@ namespace myPortalSmartAddin.Com
 
         /// <summary>
         /// Joins the pairs in dictionary enumeration order as key=value with '&amp;' between them,
-        /// leaving out SytaLixPicturl. Keys and values are inserted as they are. For example,
-        /// {cmd=Login, user=a} gives "cmd=Login&amp;user=a".
+        /// leaving out SytaLixPicturl. Values are URL-encoded. For example,
+        /// {cmd=Login, user=a b} gives "cmd=Login&amp;user=a+b".
         /// </summary>
         public string ParametersToString(Dictionary<string, string> parameters)
         {
@@ -196,7 +196,7 @@ namespace myPortalSmartAddin.Com
                 string param = String.Empty;
                 foreach (KeyValuePair<string, string> element in parameters)
                     if (element.Key != "SytaLixPicturl")
-                        param = param + element.Key + "=" + element.Value + "&";
+                        param = param + element.Key + "=" + WebUtility.UrlEncode(element.Value) + "&";
                 // This drops the trailing '&'. If no pair was written (an empty dictionary, or
                 // only SytaLixPicturl), param is empty and Remove(-1) throws
                 // ArgumentOutOfRangeException.

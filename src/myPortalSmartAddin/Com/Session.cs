@@ -505,7 +505,7 @@ namespace myPortalSmartAddin.Com
         }
 
         /// <summary>
-        /// Sends cmd with the parameters that have a value, escaped, and hands the answer to onAnswer, or an error
+        /// Sends cmd with the parameters that have a value, and hands the answer to onAnswer, or an error
         /// text and long error to onError: the server's error text, an HTTP error as "... (500) ...", a failed
         /// connection with its WebExceptionStatus as the long error ("ConnectFailure").
         /// </summary>
@@ -524,7 +524,7 @@ namespace myPortalSmartAddin.Com
                 Dictionary<string, string> request = new Dictionary<string, string> { { "cmd", cmd.ToString() } };
                 foreach (KeyValuePair<string, string> p in parameters)
                     if (!string.IsNullOrEmpty(p.Value))
-                        request.Add(p.Key, p.Key == "SytaLixPicturl" ? p.Value : Uri.EscapeDataString(p.Value));
+                        request.Add(p.Key, p.Value);
                 AddMessage(new Message(cmd, _communication.ParametersToString(request), null));
                 _communication.Get(request, ar => Answered(cmd, ar, onAnswer, onError));
             }

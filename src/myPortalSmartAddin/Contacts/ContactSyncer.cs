@@ -299,8 +299,8 @@ namespace myPortalSmartAddin.Contacts
                     return;
                 }
                 
-                // After a cancel this does not return, so the "logged in" status below still fires
-                // and overwrites the cancelled message.
+                // After a cancel this returns, so the cancelled message stays and the cached
+                // credentials are left for the next read to replace.
                 if (e.Cancelled)
                 {
                     if (StatusChangedContactSyncerEvent != null && Globals.ThisAddIn.AppOptionsForm != null)
@@ -311,6 +311,7 @@ namespace myPortalSmartAddin.Contacts
                     // The user canceled the operation.
                     Log.LogWarning("The bgwContactToWSISyncer was cancelled");
                     OnContactToWsiSyncerCancelled();
+                    return;
                 }
 
                 Log.LogMessage("finished writing contacts to WSI");
@@ -320,10 +321,14 @@ namespace myPortalSmartAddin.Contacts
                         new ConnectionStatusEventArgs(ConnectionStatus.NoError,
                             Globals.ThisAddIn.AppOptionsForm.GetResourceString("Status", "LoggedInMessage"),
                                 Globals.ThisAddIn.AppOptionsForm.GetResourceString("Status", "LoggedInSucMessage")));
-                // The cached credentials are cleared once the upload worker completes, even after
-                // a cancel; the next read repopulates them in the reader's DoWork.
-                CachedUsername = string.Empty;
-                CachedSession = string.Empty;
+                // The cached credentials are cleared once the current upload worker completes; a
+                // replaced worker leaves them to the new one. The next read repopulates them in
+                // the reader's DoWork.
+                if (sender == _bgwContactToWsiSyncer)
+                {
+                    CachedUsername = string.Empty;
+                    CachedSession = string.Empty;
+                }
             }
             finally
             {
@@ -963,8 +968,8 @@ namespace myPortalSmartAddin.Contacts
                 {
                     return false;
                 }
-                // Requires at least one character before and after a single '@' check: "ab@c"
-                // passes, "a@b" fails because the '@' index must exceed 1.
+                // Requires at least one character before and after the '@': "a@b" passes, "@ab"
+                // and "ab@" fail.
                 if (sMail.Length < 3)
                 {
                     return false;
@@ -973,7 +978,7 @@ namespace myPortalSmartAddin.Contacts
                 {
                     int index = sMail.IndexOf('@');
                     // Checks the first '@' only; "ab@cd@ef" still counts as SMTP.
-                    if (index > 1 && index < sMail.Length - 1)
+                    if (index > 0 && index < sMail.Length - 1)
                     {
                         bReturn = true;
                     }
@@ -1162,12 +1167,14 @@ namespace myPortalSmartAddin.Contacts
                 {
                     string profileSmallPicturePath;
                     if (paths.TryGetValue(@"smallPicturePath", out profileSmallPicturePath))
-                        contact.XLasPicturlS =
-                            ImageUtils.ImageToBase64String(Image.FromFile(profileSmallPicturePath), ImageFormat.Jpeg);
+                        using (var image = Image.FromFile(profileSmallPicturePath))
+                            contact.XLasPicturlS =
+                                ImageUtils.ImageToBase64String(image, ImageFormat.Jpeg);
                     string profileLargePicturePath;
                     if (paths.TryGetValue(@"largePicturePath", out profileLargePicturePath))
-                        contact.XLasPicturl =
-                            ImageUtils.ImageToBase64String(Image.FromFile(profileLargePicturePath), ImageFormat.Jpeg);
+                        using (var image = Image.FromFile(profileLargePicturePath))
+                            contact.XLasPicturl =
+                                ImageUtils.ImageToBase64String(image, ImageFormat.Jpeg);
                 }
                 return contact;
             }
@@ -1359,6 +1366,7 @@ namespace myPortalSmartAddin.Contacts
                     if (bwAsync.CancellationPending)
                     {
                         e.Cancel = true;
+                        Marshal.ReleaseComObject(childFolder);
                         return;
                     }
 
@@ -1392,6 +1400,8 @@ namespace myPortalSmartAddin.Contacts
                                     if (bwAsync.CancellationPending)
                                     {
                                         e.Cancel = true;
+                                        Marshal.ReleaseComObject(currentTable);
+                                        Marshal.ReleaseComObject(childFolder);
                                         return;
                                     }
                                     Row currentRow = currentTable.GetNextRow();
@@ -1453,8 +1463,7 @@ namespace myPortalSmartAddin.Contacts
                        childFolder.DefaultItemType, childFolder.FolderPath, childFolder.Description, folder.Name, folder.Description);
                     }
 
-                    // childFolder is released on every path except the early returns on
-                    // cancellation.
+                    // childFolder is released here, and before the early returns on cancellation.
                     if (childFolder != null)
                     {
                         Marshal.ReleaseComObject(childFolder);
@@ -1482,6 +1491,11 @@ namespace myPortalSmartAddin.Contacts
 
                 NumOfIgnoredContacts = 0;
                 _tlIgnoredContacts.Clear();
+                // Contacts left unsent by a cancelled upload are read again below.
+                lock (_contactlock)
+                {
+                    _lContacts.Clear();
+                }
 
                 EnumerateStores(bwAsync, e);
 
@@ -1944,11 +1958,11 @@ namespace myPortalSmartAddin.Contacts
                                 // missing file then throws and only the warning is logged.
                                 try
                                 {
-                                    var originalImage = Image.FromFile(attachmentPath);
+                                    using var originalImage = Image.FromFile(attachmentPath);
                                     // Thumbnails are produced at 40x40 and 200x200; the small path
                                     // feeds XLasPicturlS and the large one XLasPicturl.
-                                    Image smallImage = ImageUtils.ResizeImage(originalImage, 40, 40);
-                                    Image largeImage = ImageUtils.ResizeImage(originalImage, 200, 200);
+                                    using Image smallImage = ImageUtils.ResizeImage(originalImage, 40, 40);
+                                    using Image largeImage = ImageUtils.ResizeImage(originalImage, 200, 200);
                                     var largePictsmallImagerPath = path + @"\" + PictureCache + @"\C_" +
                                                                          contact.EntryID + @"_s.jpg";
                                     var largePicturePath = path + @"\" + PictureCache + @"\C_" + contact.EntryID +

@@ -7,6 +7,8 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 
 namespace myPortalSmartAddin.DataEntities
@@ -85,7 +87,7 @@ namespace myPortalSmartAddin.DataEntities
                 // ReadDataFromSettings runs. The stored port is kept as it is, unlike in
                 // ReadDataFromSettings.
                 _userName                           = Settings.Default.Username;
-                _password                           = Settings.Default.Password;
+                _password                           = UnprotectPassword(Settings.Default.Password);
                 _cType                              = Settings.Default.CType;
                 _serverIp                           = Settings.Default.ServerIp;
                 _serverPort                         = Settings.Default.ServerPort;
@@ -582,7 +584,7 @@ namespace myPortalSmartAddin.DataEntities
         private void ReadDataFromSettings()
         {
             Username                            = Settings.Default.Username;
-            Password                            = Settings.Default.Password;
+            Password                            = UnprotectPassword(Settings.Default.Password);
             CType                               = Settings.Default.CType;
             ServerIp                            = Settings.Default.ServerIp;
             ServerPort                          = Settings.Default.ServerPort;
@@ -594,11 +596,53 @@ namespace myPortalSmartAddin.DataEntities
             SyncAtDate                          = Settings.Default.SyncAtDate;
             TimeSpan                            = Settings.Default.TimeSpan;
             SyncIndex                           = Settings.Default.SyncIndex;
+            SyncInterval                        = Settings.Default.SyncInterval;
             IgnoreContactsWithoutPhoneNumber    = Settings.Default.IgnoreContactsWithoutPhoneNumber;
             ImportProfilePictures               = Settings.Default.ImportProfilePictures;
             LogLevel                            = Settings.Default.LogLevel;
             EnableLogging                       = Settings.Default.EnableLogging;
             DevOptions                          = Settings.Default.DevOptions;
+        }
+
+        /// <summary>
+        /// The password is stored encrypted for the current Windows user (DPAPI), as base64.
+        /// </summary>
+        private static string ProtectPassword(string password)
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, "ProtectPassword");
+            try
+            {
+                if (string.IsNullOrEmpty(password))
+                    return password;
+                return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, "ProtectPassword");
+            }
+        }
+
+        /// <summary>
+        /// Reads a password stored by ProtectPassword. A stored value that is no such cipher text
+        /// was saved in plain text before, and is taken as it is until the next save encrypts it.
+        /// </summary>
+        private static string UnprotectPassword(string stored)
+        {
+            SiAuto.Main.EnterMethod(Level.Debug, "UnprotectPassword");
+            try
+            {
+                if (string.IsNullOrEmpty(stored))
+                    return stored;
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception e) when (e is FormatException || e is CryptographicException)
+            {
+                return stored;
+            }
+            finally
+            {
+                SiAuto.Main.LeaveMethod(Level.Debug, "UnprotectPassword");
+            }
         }
 
         public void SaveOnSyncCredentials()
@@ -613,7 +657,7 @@ namespace myPortalSmartAddin.DataEntities
                     Settings.Default.Username = _userNameOnSync;
 
                 if (!string.IsNullOrEmpty(_passwordOnSync))
-                    Settings.Default.Password = _passwordOnSync;
+                    Settings.Default.Password = ProtectPassword(_passwordOnSync);
 
                 if (!string.IsNullOrEmpty(_serverIpOnSync))
                     Settings.Default.ServerIp = _serverIpOnSync;
@@ -679,7 +723,7 @@ namespace myPortalSmartAddin.DataEntities
                     // Here credentials are written as they are, so empty or null values replace
                     // the stored ones.
                     Settings.Default.Username = Username;
-                    Settings.Default.Password = Password;
+                    Settings.Default.Password = ProtectPassword(Password);
                     Settings.Default.ServerIp = ServerIp;
                 }
                 

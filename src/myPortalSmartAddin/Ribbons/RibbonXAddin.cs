@@ -116,8 +116,8 @@ namespace myPortalSmartAddin.Ribbons
         //http://schemas.microsoft.com/mapi/proptag/0x3A1B
         private const string PropertyOffice2NumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1B001F";
         //http://schemas.microsoft.com/exchange/weblisting/prMobileNumber
-        //http://schemas.microsoft.com/mapi/proptag/0x3A02
-        private const string PropertyMobileNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A02001F";
+        //http://schemas.microsoft.com/mapi/proptag/0x3A1C
+        private const string PropertyMobileNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1C001F";
         //http://schemas.microsoft.com/exchange/weblisting/prCellular
         //http://schemas.microsoft.com/mapi/proptag/0x3A1C
         private const string PropertyCellularNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1C001F";
@@ -125,8 +125,8 @@ namespace myPortalSmartAddin.Ribbons
         //http://schemas.microsoft.com/mapi/proptag/0x3A1D
         private const string PropertyRadioNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1D001F";
         //http://schemas.microsoft.com/exchange/weblisting/prOther
-        //http://schemas.microsoft.com/mapi/proptag/0x3A1E
-        private const string PropertyOtherNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1E001F";
+        //http://schemas.microsoft.com/mapi/proptag/0x3A1F
+        private const string PropertyOtherNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A1F001F";
         //http://schemas.microsoft.com/exchange/weblisting/prPager
         //http://schemas.microsoft.com/mapi/proptag/0x3A21
         private const string PropertyPagerNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A21001F";
@@ -168,8 +168,8 @@ namespace myPortalSmartAddin.Ribbons
         }
 
         /// <summary>
-        /// This collects the contacts found by DemoContactInstantSearch4. It is only ever added to
-        /// and never cleared.
+        /// This collects the contacts found by DemoContactInstantSearch4, each once. It is never
+        /// cleared.
         /// </summary>
         private readonly List<ContactItem> _outlookContactList = new List<ContactItem>();
 
@@ -181,8 +181,11 @@ namespace myPortalSmartAddin.Ribbons
             try
 
             {
-                // Add contacts to List
-                _outlookContactList.Add(contactToAdd);
+                // Add contacts to List; one already held is released instead of added again
+                if (_outlookContactList.Exists(c => c.EntryID == contactToAdd.EntryID))
+                    Marshal.ReleaseComObject(contactToAdd);
+                else
+                    _outlookContactList.Add(contactToAdd);
             }
             finally
             {
@@ -611,8 +614,8 @@ namespace myPortalSmartAddin.Ribbons
                 foreach (var item in _outlookContactList)
                 {
                     // A contact matches by SMTP address or by full name, and the first match in
-                    // list order wins. The list is only ever added to, so contacts found on
-                    // earlier calls are also searched.
+                    // list order wins. The list is never cleared, so contacts found on earlier
+                    // calls are also searched.
                     if (Globals.ThisAddIn.ContactSyncer.GetSmtpFrom(item) == emailAddressToSearch ||
                         item.FullName == contactName)
                     {

@@ -904,11 +904,12 @@ namespace myPortalSmartAddin.Ui
                     e.Cancel = true;
                 }
 
-                // Cancel stays true whatever the answer, so the dialog remains open after the
-                // prompt. Yes saves and No reloads the stored settings.
+                // A user close stays cancelled whatever the answer, so the dialog remains after the
+                // prompt; a close by the application or Windows goes on unless a check above set
+                // Cancel. Yes saves and No reloads the stored settings.
                 if (Dirty)
                 {
-                    e.Cancel = true;
+                    e.Cancel = e.Cancel || e.CloseReason == CloseReason.UserClosing;
                     SiAuto.Main.LogMessage("Selected user control has unsaved changeds. Showing messagebox");
                     string s = string.Format(Globals.ThisAddIn.AppOptionsForm.GetResourceString("Status", "ChangesSaveMessage"), Environment.NewLine);
                     DialogResult res = MessageBoxEx.Show(this, s, AssemblyDetails.ProductName, MessageBoxButtons.YesNo);

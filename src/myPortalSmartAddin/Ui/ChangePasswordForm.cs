@@ -203,8 +203,8 @@ namespace myPortalSmartAddin.Ui
                 // count as equal here, and Validating has only run for boxes that lost focus.
                 if (ValidateEqualPasswords() && ValidateOldPassword() && !Validation.HasValidationErrors(this.Controls))                
                 {
-                    // The new password is stored before the server call, so it stays set even when
-                    // ChangePw throws.
+                    // The new password is kept for the server's answer, which makes it the stored
+                    // one; the catch below drops it when ChangePw throws.
                     Globals.ThisAddIn.Data.NewPassword = this.NewPassword;
                     // Data.Password equals OldPassword at this point, since ValidateOldPassword
                     // passed with an ordinal comparison.
@@ -214,9 +214,11 @@ namespace myPortalSmartAddin.Ui
             }
             catch (Exception ex)
             {
-                // Any failure, including one from ChangePw, is only logged, and the dialog stays
-                // open with its input.
+                // Any failure, including one from ChangePw, is logged and shown, the new password
+                // is dropped, and the dialog stays open with its input.
                 SiAuto.Main.LogException(ex);
+                Globals.ThisAddIn.Data.NewPassword = string.Empty;
+                MessageBoxEx.Show(this, ex.Message, AssemblyDetails.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {

@@ -690,11 +690,12 @@ namespace myPortalSmartAddin.Ui
       try
       {
         // The dialog is offered only while logged in. Each call builds a new modal form owned by
-        // this control.
+        // this control, disposed once it is closed.
         if (Globals.ThisAddIn.Data.LoggedIn)
         {
           _changePasswordForm = new ChangePasswordForm();
           _changePasswordForm.ShowDialog(this);
+          _changePasswordForm.Dispose();
         }
         else
         {
@@ -857,6 +858,9 @@ namespace myPortalSmartAddin.Ui
     /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
     protected override void Dispose(bool disposing)
     {
+      // The shared Data outlives this control, so its handler is removed here.
+      if (disposing)
+        Globals.ThisAddIn.Data.PropertyChanged -= Data_PropertyChanged;
       if (disposing && components != null)
       {
         // components owns the tooltip and error provider created in InitializeComponent.

@@ -13,6 +13,9 @@ namespace myPortalSmartAddin.Ui
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            // The shared Data outlives this control, so its handler is removed here.
+            if (disposing)
+                Globals.ThisAddIn.Data.PropertyChanged -= Data_PropertyChanged;
             if (disposing && (components != null))
             {
                 components.Dispose();

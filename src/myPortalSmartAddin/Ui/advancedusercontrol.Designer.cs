@@ -6,6 +6,9 @@ namespace myPortalSmartAddin.Ui
 
         protected override void Dispose(bool disposing)
         {
+            // The shared Data outlives this control, so its handler is removed here.
+            if (disposing)
+                Globals.ThisAddIn.Data.PropertyChanged -= Data_PropertyChanged;
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -121,9 +121,9 @@ namespace Microsoft.Office.Interop.Outlook
 	public delegate void InspectorEvents_10_CloseEventHandler();
 	public delegate void InspectorEvents_10_DeactivateEventHandler();
 	/// <summary>
-	/// ActivePageName is passed by reference as a BSTR, so it is in-only while marshalled.
+	/// ActivePageName is passed by reference as a BSTR, in and out, so a handler can name another page.
 	/// </summary>
-	public delegate void InspectorEvents_10_PageChangeEventHandler([In][MarshalAs(UnmanagedType.BStr)] ref string ActivePageName);
+	public delegate void InspectorEvents_10_PageChangeEventHandler([In][Out][MarshalAs(UnmanagedType.BStr)] ref string ActivePageName);
 	public delegate void InspectorsEvents_NewInspectorEventHandler([In][MarshalAs(UnmanagedType.Interface)] Inspector Inspector);
 	/// <summary>
 	/// Setting Cancel in Open or Write stops Outlook from opening or saving the item.
