@@ -4,7 +4,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Jobs 14-16 (dial a contact, a mail's sender, a contact card) and the lookups they rest on.</summary>
+    /// <summary>Dialling a contact, a mail's sender and a contact card, and the lookups they rest on.</summary>
     [Collection("Outlook")]
     public class DialTests
     {

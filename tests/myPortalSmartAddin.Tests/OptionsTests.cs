@@ -5,7 +5,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Jobs 3 (options dialog), 4 (log in and out), 5 (password), 10 (logging), 18 (web assistant), and the login's error answers.</summary>
+    /// <summary>The options dialog, logging in and out, the password, logging, the web assistant link, and the login's error answers.</summary>
     [Collection("Outlook")]
     public class OptionsTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Job 17 (server outage) and the update check while the server is away or offers no newer version.</summary>
+    /// <summary>A server outage, and the update check while the server is away or offers no newer version.</summary>
     [Collection("Outlook")]
     public class OutageTests
     {

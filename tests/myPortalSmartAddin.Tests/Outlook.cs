@@ -331,7 +331,7 @@ namespace myPortalSmartAddin.Tests
 
         /// <summary>
         /// Logged in as that user, as after an earlier session that stored the login: the settings hold it and Outlook
-        /// starts (typing it into the server page is job 4's own test).
+        /// starts (typing it into the server page has its own test).
         /// </summary>
         public void LogIn(string user = "alice", string password = "Alice-2024")
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Jobs 2 (the tab), 11 (About), 12 (check for updates) and 13 (presence).</summary>
+    /// <summary>The tab, About, the check for updates and presence.</summary>
     [Collection("Outlook")]
     public class RibbonTests
     {

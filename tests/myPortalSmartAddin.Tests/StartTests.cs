@@ -4,7 +4,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Job 1 (start and stop) and the start-up's Office registration under a German Windows.</summary>
+    /// <summary>Start and stop, and the start-up's Office registration under a German Windows.</summary>
     [Collection("Outlook")]
     public class StartTests
     {

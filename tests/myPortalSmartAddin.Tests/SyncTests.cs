@@ -6,7 +6,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Jobs 6 (preferences and schedule), 7 (synchronize now), 8 (sync while syncing), 9 (delete), and the sync's rules.</summary>
+    /// <summary>Preferences and schedule, synchronize now, a sync while syncing, deleting the synced contacts, and the sync's rules.</summary>
     [Collection("Outlook")]
     public class SyncTests
     {

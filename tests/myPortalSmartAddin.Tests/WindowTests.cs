@@ -6,7 +6,7 @@ using Xunit;
 
 namespace myPortalSmartAddin.Tests
 {
-    /// <summary>Job 19: the add-in follows the explorer's selection and keeps a contact window's size.</summary>
+    /// <summary>The add-in follows the explorer's selection and keeps a contact window's size.</summary>
     [Collection("Outlook")]
     public class WindowTests
     {
