@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml;
-using AppLogger = Gurock.SmartInspect.SiAuto;
+using Gurock.SmartInspect;
 
 
 namespace myPortalSmartAddin.Helpers
@@ -15,7 +15,7 @@ namespace myPortalSmartAddin.Helpers
         /// </summary>
         public static string FormatXml(string input, int indent)
         {
-            AppLogger.Main.EnterMethod(Gurock.SmartInspect.Level.Debug, "FormatXml");
+            SiAuto.Main.EnterMethod(Level.Debug, "FormatXml");
 
             try
             {
@@ -52,19 +52,17 @@ namespace myPortalSmartAddin.Helpers
                     StreamReader sReader = new StreamReader(mStream);
                     
                     // Extract the text from the StreamReader.
-                    string formattedXml = sReader.ReadToEnd();
-
-                    return formattedXml;
+                    return sReader.ReadToEnd();
                 }
                 catch (Exception ex)
                 {
-                    AppLogger.Main.LogException(ex);
+                    SiAuto.Main.LogException(ex);
                     return input;
                 }
             }
             finally
             {
-                AppLogger.Main.LeaveMethod(Gurock.SmartInspect.Level.Debug, "FormatXml");
+                SiAuto.Main.LeaveMethod(Level.Debug, "FormatXml");
             }
         }
 
@@ -77,13 +75,13 @@ namespace myPortalSmartAddin.Helpers
         /// </summary>
         public static string FormatJson(string input)
         {
-            AppLogger.Main.EnterMethod(Gurock.SmartInspect.Level.Debug, "FormatJson");
+            SiAuto.Main.EnterMethod(Level.Debug, "FormatJson");
 
             try
             {
                 // Strings are concatenated per character, so formatting time grows quadratically
                 // with input length.
-                string orderJson = "";
+                string formattedJson = "";
 
                 int identation = 0;
 
@@ -102,9 +100,9 @@ namespace myPortalSmartAddin.Helpers
                             // The outermost opener gets no leading newline, so the output does not
                             // start with a blank line.
                             if (identation == 0)
-                                orderJson = orderJson + GetIndent(identation) + ch; // first {
+                                formattedJson = formattedJson + GetIndent(identation) + ch; // first {
                             else
-                                orderJson = orderJson + "\n" + GetIndent(identation) + ch;
+                                formattedJson = formattedJson + "\n" + GetIndent(identation) + ch;
                             identation = identation + 1;
                             valuesMode = true;
                             break;
@@ -113,33 +111,33 @@ namespace myPortalSmartAddin.Helpers
                         case ']':
                             // Unbalanced input can push depth below zero; GetIndent then returns
                             // an empty string because its loop never runs.
-                            orderJson = orderJson + "\n" + GetIndent(identation - 1) + ch;
+                            formattedJson = formattedJson + "\n" + GetIndent(identation - 1) + ch;
                             identation = identation - 1;
                             valuesMode = true;
                             break;
 
                         case ',':
-                            orderJson += ch;
+                            formattedJson += ch;
                             valuesMode = true;
                             break;
 
                         default:
 
                             if (valuesMode)
-                                orderJson = orderJson + "\n" + GetIndent(identation);
+                                formattedJson = formattedJson + "\n" + GetIndent(identation);
 
-                            orderJson += ch;
+                            formattedJson += ch;
 
                             valuesMode = false;
                             break;
                     }
                 }
 
-                return orderJson;
+                return formattedJson;
             }
             finally
             {
-                AppLogger.Main.LeaveMethod(Gurock.SmartInspect.Level.Debug, "FormatJson");
+                SiAuto.Main.LeaveMethod(Level.Debug, "FormatJson");
             }
         }
 
@@ -148,7 +146,7 @@ namespace myPortalSmartAddin.Helpers
         /// </summary>
         static string GetIndent(int offset)
         {
-            AppLogger.Main.EnterMethod(Gurock.SmartInspect.Level.Debug, "GetIndent");
+            SiAuto.Main.EnterMethod(Level.Debug, "GetIndent");
 
             try
             {
@@ -161,7 +159,7 @@ namespace myPortalSmartAddin.Helpers
             }
             finally
             {
-                AppLogger.Main.LeaveMethod(Gurock.SmartInspect.Level.Debug, "GetIndent");
+                SiAuto.Main.LeaveMethod(Level.Debug, "GetIndent");
             }
 
         }
