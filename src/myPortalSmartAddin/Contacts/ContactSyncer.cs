@@ -758,8 +758,7 @@ namespace myPortalSmartAddin.Contacts
             try
             {
                 string sRecipientEntryId = GetRecipientEntryIdExchangeAddress1(foundContact);
-                string sReturn = GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
-                return sReturn;
+                return GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
             }
             finally
             {
@@ -773,8 +772,7 @@ namespace myPortalSmartAddin.Contacts
             try
             {
                 string sRecipientEntryId = GetRecipientEntryIdExchangeAddress2(foundContact);
-                string sReturn = GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
-                return sReturn;
+                return GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
             }
             finally
             {
@@ -788,8 +786,7 @@ namespace myPortalSmartAddin.Contacts
             try
             {
                 string sRecipientEntryId = GetRecipientEntryIdExchangeAddress3(foundContact);
-                string sReturn = GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
-                return sReturn;
+                return GetSmtpFromRecipientOfEntryId(foundContact, sRecipientEntryId);
             }
             finally
             {
@@ -1647,7 +1644,7 @@ namespace myPortalSmartAddin.Contacts
                 if (_lContacts.Count == 0) return;
                 Log.LogColored(Level.Message, Color.Green, @"*** Start importing ALL Contacts ***");
 
-                var watch2 = Stopwatch.StartNew();
+                var watch = Stopwatch.StartNew();
 
                 Globals.ThisAddIn.ContactSyncer.NumOfImportedContacts = 0;
 
@@ -1694,8 +1691,8 @@ namespace myPortalSmartAddin.Contacts
                     }
                 } while (_contactsToImport != Globals.ThisAddIn.ContactSyncer.NumOfImportedContacts);
 
-                watch2.Stop();
-                Log.LogColored(Level.Message, Color.Blue, @"Time Elapsed for Writing Contacts to WSI: {0}", watch2.Elapsed);
+                watch.Stop();
+                Log.LogColored(Level.Message, Color.Blue, @"Time Elapsed for Writing Contacts to WSI: {0}", watch.Elapsed);
 
                 // Reached only on normal completion; the cancel path sends "finish" from the
                 // finally block instead, so each started import gets exactly one "finish" unless
@@ -1875,7 +1872,7 @@ namespace myPortalSmartAddin.Contacts
         #region ImageMethods
         private Dictionary<string, string> GetContactPicturePathDict(ContactItem contact)
         {
-            Log.EnterMethod(Level.Debug, this, "GetContactPicturePath");
+            Log.EnterMethod(Level.Debug, this, "GetContactPicturePathDict");
             try
             {
                 // Ensures the cache directory exists before attachments are saved into it;
@@ -1892,7 +1889,7 @@ namespace myPortalSmartAddin.Contacts
             }
             finally
             {
-                Log.LeaveMethod(Level.Debug, this, "GetContactPicturePath");
+                Log.LeaveMethod(Level.Debug, this, "GetContactPicturePathDict");
             }
         }
 
@@ -1963,14 +1960,14 @@ namespace myPortalSmartAddin.Contacts
                                     // feeds XLasPicturlS and the large one XLasPicturl.
                                     using Image smallImage = ImageUtils.ResizeImage(originalImage, 40, 40);
                                     using Image largeImage = ImageUtils.ResizeImage(originalImage, 200, 200);
-                                    var largePictsmallImagerPath = path + @"\" + PictureCache + @"\C_" +
-                                                                         contact.EntryID + @"_s.jpg";
+                                    var smallPicturePath = path + @"\" + PictureCache + @"\C_" +
+                                                           contact.EntryID + @"_s.jpg";
                                     var largePicturePath = path + @"\" + PictureCache + @"\C_" + contact.EntryID +
                                                                  @"_l.jpg";
                                     ReleaseOfficeObjects();
-                                    smallImage.Save(largePictsmallImagerPath);
+                                    smallImage.Save(smallPicturePath);
                                     largeImage.Save(largePicturePath);
-                                    paths.Add(@"smallPicturePath", largePictsmallImagerPath);
+                                    paths.Add(@"smallPicturePath", smallPicturePath);
                                     paths.Add(@"largePicturePath", largePicturePath);
                                 }
                                 catch (Exception err)
@@ -2425,7 +2422,7 @@ namespace myPortalSmartAddin.Contacts
             }
             finally
             {
-                Log.LeaveThread(Level.Message, "ContactSyncerTimerElapsed");
+                Log.LeaveThread(Level.Message, "TimerElapsed");
             }
         }
         #endregion
