@@ -144,7 +144,7 @@ namespace myPortalSmartAddin.Ribbons
         private const string PropertyTtytddNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A4B001F";
         //http://schemas.microsoft.com/exchange/weblisting/prCompanyMain
         //http://schemas.microsoft.com/mapi/proptag/0x3A57
-        private const string PropertyCompanyNameNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A57001E";
+        private const string PropertyCompanyMainNumberW = "http://schemas.microsoft.com/mapi/proptag/0x3A57001E";
 
         //contact
         private ContactItem _myContactItem;
@@ -266,9 +266,9 @@ namespace myPortalSmartAddin.Ribbons
 
                     // A root folder that is not a Folder gives null here. The null folder then
                     // throws in the enumeration, and that exception ends the search of all stores.
-                    var pathToFolder = store.GetRootFolder() as Folder;
+                    var rootFolder = store.GetRootFolder() as Folder;
 
-                    EnumerateContactFoldersInStoreRibbon(pathToFolder, store, emailAddressToSearch);
+                    EnumerateContactFoldersInStoreRibbon(rootFolder, store, emailAddressToSearch);
 
                     SiAuto.Main.LogMessage("------------------Store Info end--------------------------------");
                 }
@@ -375,9 +375,9 @@ namespace myPortalSmartAddin.Ribbons
                     SiAuto.Main.LogMessage(
                         "For each store found get its root folder and enumerate its Contact Folders");
 
-                    var pathToFolder = store.GetRootFolder() as Folder;
+                    var rootFolder = store.GetRootFolder() as Folder;
 
-                    EnumerateContactFoldersInStore(pathToFolder, store, emailAddressToSearch);
+                    EnumerateContactFoldersInStore(rootFolder, store, emailAddressToSearch);
 
                     SiAuto.Main.LogMessage("------------------Store Info end--------------------------------");
                 }
@@ -394,7 +394,7 @@ namespace myPortalSmartAddin.Ribbons
 
         private void EnumerateContactFoldersInStore(Folder folder, Store store, string emailAddressToSearch)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "EnumerateContactFolders");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "EnumerateContactFoldersInStore");
 
             try
             {
@@ -438,7 +438,7 @@ namespace myPortalSmartAddin.Ribbons
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "EnumerateContactFolders");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "EnumerateContactFoldersInStore");
             }
         }
 
@@ -494,9 +494,7 @@ namespace myPortalSmartAddin.Ribbons
                              " = '" + escapedEmail + "' OR " + emailAddress3Schema + " = '" + escapedEmail + "')";
 
 
-                    var newFolder = (MAPIFolder) folder;
-
-                    var filteredContacts = newFolder.GetTable(filter, OlTableContents.olUserItems);
+                    var filteredContacts = folder.GetTable(filter, OlTableContents.olUserItems);
 
                     if (filteredContacts != null)
                     {
@@ -560,9 +558,7 @@ namespace myPortalSmartAddin.Ribbons
                                  " = '" + escapedEmail + "' OR " + emailAddress3Schema + " = '" + escapedEmail + "')";
 
 
-                    var newFolder = (MAPIFolder) folder;
-
-                    var filteredContacts = newFolder.GetTable(filter, OlTableContents.olUserItems);
+                    var filteredContacts = folder.GetTable(filter, OlTableContents.olUserItems);
 
                     if (filteredContacts != null)
                     {
@@ -668,10 +664,10 @@ namespace myPortalSmartAddin.Ribbons
 
                     // Each property is read in its own try block, so one missing property is
                     // logged and the others are still collected.
-                    string PrBusinessTel =
+                    string businessPhone =
                         contactProperties.GetProperty(PropertyBusinessPhone);
 
-                    hashAttr.Add(KeyBusinessPhone, PrBusinessTel);
+                    hashAttr.Add(KeyBusinessPhone, businessPhone);
                 }
                 catch (Exception ex)
                 {
@@ -696,10 +692,10 @@ namespace myPortalSmartAddin.Ribbons
                 {
                     var contactProperties = contact.PropertyAccessor;
 
-                    string pastHomeTel =
+                    string homePhone =
                         contactProperties.GetProperty(PropertyHomePhone);
 
-                    hashAttr.Add(KeyHomePhone, pastHomeTel);
+                    hashAttr.Add(KeyHomePhone, homePhone);
                 }
                 catch (Exception ex)
                 {
@@ -828,7 +824,7 @@ namespace myPortalSmartAddin.Ribbons
                             // previously selected contact do not remain.
                             _selectedContactDictionary = new Dictionary<string, string>();
 
-                            var phoneMenu1 =
+                            var phoneMenu =
                                 "<menu xmlns=\"http://schemas.microsoft.com/office/2009/07/customui\">";
 
                             if (myContactItem != null)
@@ -870,7 +866,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("HomeTelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["HomeTelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"homeTelButton\" imageMso=\"AutoDial\"  label=\"Home: " +
                                                          _selectedContactDictionary["HomeTelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -889,7 +885,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("Home2TelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["Home2TelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"homeTel2Button\" imageMso=\"AutoDial\"  label=\"Home2: " +
                                                          _selectedContactDictionary["Home2TelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -909,7 +905,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("BusinessTelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["BusinessTelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"BusinessTelButton\" imageMso=\"AutoDial\"  label=\"Business: " +
                                                          _selectedContactDictionary["BusinessTelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -930,7 +926,7 @@ namespace myPortalSmartAddin.Ribbons
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["Business2TelephoneNumber"])
                                             )
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"Business2TelButton\" imageMso=\"AutoDial\"  label=\"Business2: " +
                                                          _selectedContactDictionary["Business2TelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -950,7 +946,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("MobileTelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["MobileTelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"MobileTelButton\" imageMso=\"AutoDial\"  label=\"Mobile: " +
                                                          _selectedContactDictionary["MobileTelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -969,7 +965,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("CarTelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["CarTelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"CarTelButton\" imageMso=\"AutoDial\"  label=\"Car: " +
                                                          _selectedContactDictionary["CarTelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -988,7 +984,7 @@ namespace myPortalSmartAddin.Ribbons
                                     if (_selectedContactDictionary.ContainsKey("OtherTelephoneNumber"))
                                         if (!string.IsNullOrEmpty(_selectedContactDictionary["OtherTelephoneNumber"]))
                                         {
-                                            phoneMenu1 = phoneMenu1 +
+                                            phoneMenu = phoneMenu +
                                                          "<button id=\"OtherTelButton\" imageMso=\"AutoDial\"  label=\"Other: " +
                                                          _selectedContactDictionary["OtherTelephoneNumber"] +
                                                          " \" tag=\"" +
@@ -1012,7 +1008,7 @@ namespace myPortalSmartAddin.Ribbons
                                                 !string.IsNullOrEmpty(
                                                     _selectedContactDictionary["AssistantTelephoneNumber"]))
                                             {
-                                                phoneMenu1 = phoneMenu1 +
+                                                phoneMenu = phoneMenu +
                                                              "<button id=\"AssistantTelButton\" imageMso=\"AutoDial\"  label=\"Assistant: " +
                                                              _selectedContactDictionary["AssistantTelephoneNumber"] +
                                                              " \" tag=\"" +
@@ -1023,7 +1019,7 @@ namespace myPortalSmartAddin.Ribbons
                             }
 
 
-                            retval = phoneMenu1 + "</menu>";
+                            retval = phoneMenu + "</menu>";
 
                             //fix for empty contact card
                             if (!_selectedContactDictionary.ContainsKey("AssistantTelephoneNumber") &&
@@ -1651,7 +1647,7 @@ namespace myPortalSmartAddin.Ribbons
 
         public void OnSettingsButtonClick(IRibbonControl control)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "MyBackstageTab_GetVisible");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "OnSettingsButtonClick");
 
             try
             {
@@ -1659,7 +1655,7 @@ namespace myPortalSmartAddin.Ribbons
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "MyBackstageTab_GetVisible");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "OnSettingsButtonClick");
             }
         }
 
@@ -1734,14 +1730,14 @@ namespace myPortalSmartAddin.Ribbons
         {
             SiAuto.Main.EnterMethod(Level.Debug, this, "AutoUpdaterOnCheckForUpdateEvent");
             // This counter only marks how far the handler got in the log.
-            int tmpInt = 0;
-            SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", tmpInt++);
+            int logStep = 0;
+            SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", logStep++);
 
             try
             {
                 var ow = new OutlookWin32Window(Globals.ThisAddIn.Application.ActiveWindow());
 
-                SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", tmpInt++);
+                SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", logStep++);
 
                 // AutoUpdater passes null args when the check itself failed. That case shows the
                 // error message, which is different from the "no update" message.
@@ -1759,7 +1755,7 @@ namespace myPortalSmartAddin.Ribbons
                                 MessageBoxButtons.YesNo,
                                 MessageBoxIcon.Information);
 
-                        SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", tmpInt++);
+                        SiAuto.Main.LogMessage("AutoUpdaterOnCheckForUpdateEvent: {0}", logStep++);
                         if (dialogResult.Equals(DialogResult.Yes))
                         {
 
@@ -1870,10 +1866,10 @@ namespace myPortalSmartAddin.Ribbons
 
                             if (singleMail != null)
                             {
-                                var smtpFromString = singleMail.SenderEmailAddress;
+                                var senderEmailAddress = singleMail.SenderEmailAddress;
 
                                 SiAuto.Main.LogMessage("Sender Email Address: {0}",
-                                    smtpFromString);
+                                    senderEmailAddress);
 
 
                                 var exUser = singleMail.Sender.GetExchangeUser();
@@ -1925,12 +1921,12 @@ namespace myPortalSmartAddin.Ribbons
                                         return ConvertPhoneListToXmlMenu(_phoneNumberList);
                                     }
                                 }
-                                else if (!string.IsNullOrEmpty(smtpFromString))
+                                else if (!string.IsNullOrEmpty(senderEmailAddress))
                                 {
                                     var sw = Stopwatch.StartNew();
 
                                     _phoneNumberList = ResolveContactNumberFromLocal(
-                                        smtpFromString, singleMail.SenderName);
+                                        senderEmailAddress, singleMail.SenderName);
 
                                     sw.Stop();
 
@@ -2034,7 +2030,7 @@ namespace myPortalSmartAddin.Ribbons
         {
             if (phoneList != null)
             {
-                var phoneMenu1 =
+                var phoneMenu =
                     "<menu xmlns=\"http://schemas.microsoft.com/office/2009/07/customui\">";
 
                 foreach (DictionaryEntry pair in phoneList)
@@ -2045,7 +2041,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyBusinessPhone))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyBusinessPhone]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"businessTelButtonSM\" imageMso=\"AutoDial\"  label=\"Business: " +
                                      phoneList[KeyBusinessPhone] +
                                      " \" tag=\"" + phoneList[KeyBusinessPhone] +
@@ -2055,7 +2051,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyBusinessPhone2))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyBusinessPhone2]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"business2TelButtonSM\" imageMso=\"AutoDial\"  label=\"Business 2: " +
                                      phoneList[KeyBusinessPhone2] +
                                      " \" tag=\"" + phoneList[KeyBusinessPhone2] +
@@ -2065,7 +2061,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyCompanyPhone))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyCompanyPhone]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"companyTelButtonSM\" imageMso=\"AutoDial\"  label=\"Company: " +
                                      phoneList[KeyCompanyPhone] +
                                      " \" tag=\"" + phoneList[KeyCompanyPhone] +
@@ -2075,7 +2071,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyHomePhone))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyHomePhone]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"homeTelButtonSM\" imageMso=\"AutoDial\"  label=\"Home: " +
                                      phoneList[KeyHomePhone] +
                                      " \" tag=\"" + phoneList[KeyHomePhone] +
@@ -2085,7 +2081,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyMobilePhone))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyMobilePhone]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"mobileTelButtonSM\" imageMso=\"AutoDial\"  label=\"Mobile: " +
                                      phoneList[KeyMobilePhone] +
                                      " \" tag=\"" + phoneList[KeyMobilePhone] +
@@ -2095,7 +2091,7 @@ namespace myPortalSmartAddin.Ribbons
                 if (phoneList.ContainsKey(KeyCarPhone))
                     if (!string.IsNullOrEmpty((string)phoneList[KeyCarPhone]))
                     {
-                        phoneMenu1 = phoneMenu1 +
+                        phoneMenu = phoneMenu +
                                      "<button id=\"carTelButtonSM\" imageMso=\"AutoDial\"  label=\"Car: " +
                                      phoneList[KeyCarPhone] + " \" tag=\"" +
                                      phoneList[KeyCarPhone] +
@@ -2103,7 +2099,7 @@ namespace myPortalSmartAddin.Ribbons
                     }
 
 
-                return phoneMenu1 + "</menu>";
+                return phoneMenu + "</menu>";
             }
             else return string.Empty;
         }
@@ -2199,20 +2195,18 @@ namespace myPortalSmartAddin.Ribbons
                 if (card != null)
                 {
 
-                    IMsoContactCard theCard = card;
-
                     SiAuto.Main.LogMessage("Right Click on contextMenuContactCardRecipient");
 
                     SiAuto.Main.LogMessage("Card AddressType: {0}",
-                        theCard.AddressType.ToString());
+                        card.AddressType.ToString());
 
-                    if (theCard.AddressType ==
+                    if (card.AddressType ==
                         MsoContactCardAddressType.msoContactCardAddressTypeOutlook)
                     {
                         // Sources are tried in a fixed order: the contact linked to the address
                         // entry, then the directory properties of the Exchange user, then a search
                         // of the local contact folders by primary SMTP address.
-                        var phoneListFromCab = GetPhoneNumFromCab(theCard);
+                        var phoneListFromCab = GetPhoneNumFromCab(card);
 
                         // GetPhoneNumFromCab returns null on failure, so it needs the null check.
                         // GetPhoneNumFromGal always returns a dictionary.
@@ -2221,7 +2215,7 @@ namespace myPortalSmartAddin.Ribbons
                             return ConvertPhoneFromCabToXml(phoneListFromCab);
                         }
 
-                        var phoneListFromGal = GetPhoneNumFromGal(theCard);
+                        var phoneListFromGal = GetPhoneNumFromGal(card);
 
                         if (phoneListFromGal.Count > 0)
                         {
@@ -2230,7 +2224,7 @@ namespace myPortalSmartAddin.Ribbons
 
                         //Fix for Exchange 2003 users first check if exchange 2013 ExUser has been found
 
-                        var exchUser = GetOutlookExchangeUser(theCard);
+                        var exchUser = GetOutlookExchangeUser(card);
 
                         // This field must be cleared before EnumerateStoresRibbon. Otherwise a
                         // contact found for an earlier card would be shown for this one.
@@ -3150,13 +3144,13 @@ namespace myPortalSmartAddin.Ribbons
 
                 //http://schemas.microsoft.com/exchange/weblisting/prCompanyMain  
 
-                string prCompanyNameWString = GetPrCompanyMainNumberWFromExchangeUser(exUser);
+                string prCompanyMainWString = GetPrCompanyMainNumberWFromExchangeUser(exUser);
 
-                if (!string.IsNullOrEmpty(prCompanyNameWString))
+                if (!string.IsNullOrEmpty(prCompanyMainWString))
                 {
-                    SiAuto.Main.LogMessage("PrCompanyMain:{0}", prCompanyNameWString);
+                    SiAuto.Main.LogMessage("PrCompanyMain:{0}", prCompanyMainWString);
 
-                    tempPhoneDictionary.Add(KeyPrCompanyMain, prCompanyNameWString);
+                    tempPhoneDictionary.Add(KeyPrCompanyMain, prCompanyMainWString);
                 }
             }
 
@@ -3662,7 +3656,7 @@ namespace myPortalSmartAddin.Ribbons
             {
                 if (exUser != null)
                 {
-                    theNumber = exUser.PropertyAccessor.GetProperty(PropertyCompanyNameNumberW);
+                    theNumber = exUser.PropertyAccessor.GetProperty(PropertyCompanyMainNumberW);
                 }
 
                 return theNumber;
