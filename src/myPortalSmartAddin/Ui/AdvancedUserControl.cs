@@ -190,7 +190,7 @@ namespace myPortalSmartAddin.Ui
         /// </summary>
         private string LocalizedToLogLevel(string localizedLogLevel)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "translateLogLevel");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "LocalizedToLogLevel");
             try
             {
                 if (localizedLogLevel.Equals(_resourceManager.GetString("logLevelComboBox.Items")))
@@ -209,7 +209,7 @@ namespace myPortalSmartAddin.Ui
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "translateLogLevel");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "LocalizedToLogLevel");
             }
         }
 
@@ -263,8 +263,7 @@ namespace myPortalSmartAddin.Ui
             {
                 // An empty string means the log path is missing, and the link handler then does
                 // nothing.
-                var logFolder = SmartInspectLogger.LogPathExists() ? SmartInspectLogger.LogPath : string.Empty;
-                return logFolder;
+                return SmartInspectLogger.LogPathExists() ? SmartInspectLogger.LogPath : string.Empty;
             }
             finally
             {
@@ -291,7 +290,7 @@ namespace myPortalSmartAddin.Ui
         private void openLogFolderLinkLabel_LinkClicked(
             object sender, LinkLabelLinkClickedEventArgs e)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "SetLinkLogFolder");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "openLogFolderLinkLabel_LinkClicked");
             try
             {
                 // check for existing directory
@@ -340,7 +339,7 @@ namespace myPortalSmartAddin.Ui
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "SetLinkLogFolder");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "openLogFolderLinkLabel_LinkClicked");
             }
         }
 

@@ -460,7 +460,7 @@ namespace myPortalSmartAddin.Ui
 
         private void ShowHidePictureBoxAndLabel(bool show)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "ShowHidePictureBox");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "ShowHidePictureBoxAndLabel");
             try
             {
                 statusPictureBox.Visible = show;
@@ -472,7 +472,7 @@ namespace myPortalSmartAddin.Ui
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "ShowHidePictureBox");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "ShowHidePictureBoxAndLabel");
             }
         }
 
@@ -526,8 +526,7 @@ namespace myPortalSmartAddin.Ui
                         statusLabel.Text = error;   
                         break;
                     default:
-                        string text = string.Format("{0}: {1}", cmd.ToString(), error);
-                        statusLabel.Text = text;
+                        statusLabel.Text = string.Format("{0}: {1}", cmd.ToString(), error);
                         break;
                 }
 

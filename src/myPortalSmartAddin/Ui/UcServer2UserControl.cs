@@ -26,7 +26,7 @@ namespace myPortalSmartAddin.Ui
     #region CONSTRUCTORS
     public UcServer2UserControl()
     {
-      SiAuto.Main.EnterMethod(Level.Debug, this, "UCServerUserControl");
+      SiAuto.Main.EnterMethod(Level.Debug, this, "UcServer2UserControl");
       try
       {
         InitializeComponent();
@@ -49,7 +49,7 @@ namespace myPortalSmartAddin.Ui
       }
       finally
       {
-        SiAuto.Main.LeaveMethod(Level.Debug, this, "UCServerUserControl");
+        SiAuto.Main.LeaveMethod(Level.Debug, this, "UcServer2UserControl");
       }
     }
     #endregion
