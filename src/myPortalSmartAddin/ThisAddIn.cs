@@ -384,8 +384,8 @@ namespace myPortalSmartAddin
 
         private static void SetUiCulture(Application app)
         {
-            int lngVersion = app.LanguageSettings[MsoAppLanguageID.msoLanguageIDUI];
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo(lngVersion);
+            int uiLanguageId = app.LanguageSettings[MsoAppLanguageID.msoLanguageIDUI];
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(uiLanguageId);
         }
 
         private int GetUiCulture(Application app)

@@ -240,7 +240,7 @@ namespace myPortalSmartAddin.CustomSettingsProvider
 
         private String GetVersionIndependentSubKeyPath()
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "GetSubKeyPath");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "GetVersionIndependentSubKeyPath");
             try
             {
                 // HKEY_CURRENT_USER\Software\<Company>\<AppName>\<AppVersion>\PropertyName = PropertyValue
@@ -253,7 +253,7 @@ namespace myPortalSmartAddin.CustomSettingsProvider
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "GetSubKeyPath");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "GetVersionIndependentSubKeyPath");
             }
         }
 

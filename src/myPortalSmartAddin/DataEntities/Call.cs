@@ -99,8 +99,7 @@ namespace myPortalSmartAddin.DataEntities
             {
                 // _timestamp is read as DateTime ticks; a value outside the DateTime range throws
                 // here.
-                DateTime s = new DateTime(_timestamp);
-                return s.ToString("HH:mm:ss");
+                return new DateTime(_timestamp).ToString("HH:mm:ss");
             }
             finally
             {

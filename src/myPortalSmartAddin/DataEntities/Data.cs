@@ -62,7 +62,7 @@ namespace myPortalSmartAddin.DataEntities
         private string _timeSpan;
         private int _syncIndex;
         private int _syncInterval;
-        private bool _importContactsWithoutPhoneNumber;
+        private bool _ignoreContactsWithoutPhoneNumber;
         private bool _importProfilePictures;
         private bool _enableLogging;
         private string _logLevel;
@@ -93,7 +93,7 @@ namespace myPortalSmartAddin.DataEntities
                 _serverPort                         = Settings.Default.ServerPort;
                 _protocol                           = Settings.Default.Protocol;
                 _sessionId                          = Settings.Default.SessionId;
-                _importContactsWithoutPhoneNumber   = Settings.Default.IgnoreContactsWithoutPhoneNumber;
+                _ignoreContactsWithoutPhoneNumber   = Settings.Default.IgnoreContactsWithoutPhoneNumber;
                 _importProfilePictures              = Settings.Default.ImportProfilePictures;
                 // Always starts as "pdir". BookType is neither read from nor written to settings,
                 // and its setter raises no change.
@@ -407,10 +407,10 @@ namespace myPortalSmartAddin.DataEntities
         //set
         public bool IgnoreContactsWithoutPhoneNumber
         {
-            get { return _importContactsWithoutPhoneNumber; }
+            get { return _ignoreContactsWithoutPhoneNumber; }
             set
             {
-                _importContactsWithoutPhoneNumber = value;
+                _ignoreContactsWithoutPhoneNumber = value;
                 UpdateProperty("IgnoreContactsWithoutPhoneNumber");
             }
         }
@@ -678,7 +678,7 @@ namespace myPortalSmartAddin.DataEntities
 
         public void StorePreviousUserCredentials(string username, string password, string serverIp)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "SaveDataToProperties");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "StorePreviousUserCredentials");
 
             try
             {
@@ -694,13 +694,13 @@ namespace myPortalSmartAddin.DataEntities
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "SaveDataToProperties");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "StorePreviousUserCredentials");
             }
         }
 
         public void SaveDataToSettings(bool saveCredentials)
         {
-            SiAuto.Main.EnterMethod(Level.Debug, this, "SaveDataToProperties");
+            SiAuto.Main.EnterMethod(Level.Debug, this, "SaveDataToSettings");
             
             try
             {
@@ -754,7 +754,7 @@ namespace myPortalSmartAddin.DataEntities
             }
             finally
             {
-                SiAuto.Main.LeaveMethod(Level.Debug, this, "SaveDataToProperties");
+                SiAuto.Main.LeaveMethod(Level.Debug, this, "SaveDataToSettings");
             }
         }
 
