@@ -128,6 +128,10 @@ namespace myPortalSmartAddin.Tests
             _o.LogIn("bob", "Bob-Secret7");
             _o.OpenOptions();
             _o.Click(Control<LinkLabel>("changePasswordLinkLabel"));
+            var cancelled = _o.Shown<Ui.ChangePasswordForm>();
+            _o.Click(_o.Ui(() => Outlook.Find<Button>(cancelled, "cancelButton")));
+            _o.UntilUi(() => _o.AddIn.AppOptionsForm.Enabled, "Cancel to enable the options dialog again");
+            _o.Click(Control<LinkLabel>("changePasswordLinkLabel"));
             var form = _o.Shown<Ui.ChangePasswordForm>();
             var errors = (ErrorProvider)Outlook.Get(form, "changePwdFormErrorProvider");
             TextBox Box(string name) => _o.Ui(() => Outlook.Find<TextBox>(form, name));

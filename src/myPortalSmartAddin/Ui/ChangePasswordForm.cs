@@ -399,6 +399,7 @@ namespace myPortalSmartAddin.Ui
             // cancelButton
             // 
             resources.ApplyResources(this.cancelButton, "cancelButton");
+            this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.changePwdFormErrorProvider.SetError(this.cancelButton, resources.GetString("cancelButton.Error"));
             this.changePwdFormErrorProvider.SetIconAlignment(this.cancelButton, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("cancelButton.IconAlignment"))));
             this.changePwdFormErrorProvider.SetIconPadding(this.cancelButton, ((int)(resources.GetObject("cancelButton.IconPadding"))));
